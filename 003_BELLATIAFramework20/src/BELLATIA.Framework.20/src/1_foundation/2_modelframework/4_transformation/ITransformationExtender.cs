@@ -1,0 +1,7 @@
+namespace nsBELLATIA.nsFramework.ns20.nsModelFramework.nsTransformation
+{
+  public interface ITransformationExtender
+  {
+    ITransformationAccessor Accessor { get; }
+  }
+}

@@ -1,0 +1,4 @@
+namespace nsBELLATIA.nsFramework.ns20
+{
+  internal delegate TOutput TFunc<TOutput>();
+}

@@ -1,0 +1,9 @@
+using System.Xml.XPath;
+
+namespace nsXMLLayer
+{
+  internal interface IXMLDocInternal
+  {
+    XPathNavigator CreateXPathNavigator();    
+  }
+}

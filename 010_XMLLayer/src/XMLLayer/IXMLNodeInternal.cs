@@ -1,0 +1,13 @@
+using System.Xml;
+using nsXMLLayer.nsTypes;
+
+namespace nsXMLLayer
+{
+  internal interface IXMLNodeInternal : IXMLNode
+  {
+    XmlLinkedNode OriginalXmlNode
+    {
+      get;
+    }
+  }
+}

@@ -1,0 +1,9 @@
+using System.Xml.Schema;
+
+namespace nsXMLLayer
+{
+  internal interface IXMLSchemaInternal
+  {
+    XmlSchema GetXmlSchema();
+  }
+}

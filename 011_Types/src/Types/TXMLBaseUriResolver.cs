@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace nsXMLLayer.nsTypes
+{
+    public class TXMLBaseUriResolver : XmlUrlResolver
+    {
+        public TXMLBaseUriResolver() : base() { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace nsXMLLayer.nsTypes
+{
+	public interface IXMLCompressed : IXMLDoc
+	{
+		bool Load(string AFileName);
+		bool Save(string AFileName);
+	}
+}
