@@ -28,6 +28,7 @@ namespace nsBELLATIA.nsThreadManager
         //---------------------------------------------------------------------
         public Boolean WaitForResult()
         {
+            _ewhWaitForProcessing.WaitOne();
             _thWorkingThread.Join();
             return true;
         }
@@ -36,7 +37,7 @@ namespace nsBELLATIA.nsThreadManager
         {
             if (ATimeout > 0)
             {
-                return _thWorkingThread.Join(ATimeout);
+                return _ewhWaitForProcessing.WaitOne(ATimeout) && _thWorkingThread.Join(ATimeout);
             }
             else
             {
@@ -128,8 +129,6 @@ namespace nsBELLATIA.nsThreadManager
                 return;
             }
 
-            Interlocked.Increment(ref _iRunningThreads);
-            
             try
             {
                 try
@@ -194,6 +193,7 @@ namespace nsBELLATIA.nsThreadManager
                             }
                             else
                             {
+                                Interlocked.Increment(ref _iRunningThreads);
                                 oWorkitem._thWorkingThread.Start(oWorkitem);
                             }
                         }

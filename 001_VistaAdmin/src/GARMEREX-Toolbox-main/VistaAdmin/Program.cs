@@ -27,7 +27,7 @@ namespace nsVistaAdmin
                 {
                     LProcessInfo.Verb="runas";
                 }
-                LProcessInfo.FileName=AppDomain.CurrentDomain.BaseDirectory+"\\"+AArgs[0];
+                LProcessInfo.FileName=System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AArgs[0]);
                 if(AArgs.Length>1)
                 {
                     LProcessInfo.Arguments=AArgs[1];
