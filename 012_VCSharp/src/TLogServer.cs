@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using nsXMLLayer.nsLog;
 using nsXMLLayer.nsConfig;
 using nsXMLLogServer.nsTypes;
 using nsXMLLogServer.nsLogEntrys;

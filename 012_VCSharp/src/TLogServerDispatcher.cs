@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using nsXMLLayer.nsLog;
 using nsXMLLogServer.nsTypes;
 using nsXMLLogServer.nsLogEntrys;
 using nsXMLLogServer.nsLogServer;

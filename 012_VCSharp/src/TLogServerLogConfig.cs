@@ -3,7 +3,6 @@ using System.Xml;
 using System.IO;
 using System.Reflection;
 using System.Diagnostics;
-using nsXMLLayer.nsLog;
 using nsXMLLayer.nsConfig;
 using nsXMLLogServer.nsTypes;
 using nsXMLLogServer.nsLogEntrys;
@@ -107,8 +106,8 @@ internal class TLogConfig : ILogConfig
         try
             {
             Process pPro = Process.GetCurrentProcess();
-            String sFileNamePath = pPro.MainModule.FileName.ToUpper();
-            if (sFileNamePath.IndexOf("ASPNET_WP.EXE") > -1 || sFileNamePath.IndexOf("W3WP.EXE") > -1)
+            String sFileNamePath = pPro.MainModule.FileName;
+            if (sFileNamePath.ToUpper().IndexOf("ASPNET_WP.EXE") > -1 || sFileNamePath.ToUpper().IndexOf("W3WP.EXE") > -1)
                 {
                 Assembly asMyself = Assembly.GetCallingAssembly();
                 Uri urMyself = new Uri(asMyself.CodeBase);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using nsXMLLayer.nsLog;
 using nsXMLLayer.nsConfig;
 using nsXMLLogServer.nsTypes;
 using nsXMLLogServer.nsLogEntrys;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using nsXMLLayer.nsLog;
 using nsXMLLayer.nsConfig;
 using nsXMLLogServer.nsTypes;
 using nsXMLLogServer.nsLogEntrys;

@@ -253,7 +253,7 @@ namespace nsXMLLogServer.nsTypes
         /// </summary>
         /// <param name="AMessage">Message-String des Logs</param>
         /// <param name="ALogType">Typ/Category des Logs</param>
-        public TLogEntry(string AMessage, TLogTypes ALogType, string[] AParams)
+        public TLogEntry(string AMessage, TLogTypes ALogType, params string[] AParams)
             : this(AMessage, ALogType)
         {
             _a_sParams = AParams;

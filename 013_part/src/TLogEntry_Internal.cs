@@ -205,7 +205,7 @@ namespace nsXMLLogServer.nsLogEntrys
         /// <param name="AMessage">Message-String des Logs</param>
         /// <param name="ALogType">Typ/Category des Logs</param>
         /// <param name="AParams">String-Parameter der log Message, die im Aufruf der Formatierung übergeben werden sollen</param>
-        public TLogEntry_Internal(string AMessage, TLogTypes ALogType, string[] AParams)
+        public TLogEntry_Internal(string AMessage, TLogTypes ALogType, params string[] AParams)
             : base(AMessage, ALogType, AParams)
         {
             GetStackInfo(TLogLevel.llZeroBack);

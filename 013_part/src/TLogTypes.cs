@@ -20,7 +20,14 @@ namespace nsXMLLogServer.nsTypes
         /// <summary>
         /// Info Log
         /// </summary>
-        ltInfo
+        ltInfo,
+        /// <summary>
+        /// Schreibweisen der Aufrufer, Aliase auf die vier Log-Arten
+        /// </summary>
+        ERROR = ltError, FATAL_ERROR = ltError, log_error = ltError, Error = ltError, lt_Error = ltError, lgError = ltError, eError = ltError,
+        Failure = ltFailure, lt_Failure = ltFailure,
+        WARNING = ltWarning, Warning = ltWarning, lt_Warning = ltWarning, eWarn = ltWarning,
+        INFO = ltInfo, Info = ltInfo, lt_Info = ltInfo, VERBOSE = ltInfo, Debug = ltInfo
     };
 
     /// <summary>

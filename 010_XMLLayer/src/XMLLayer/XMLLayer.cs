@@ -579,7 +579,7 @@ namespace nsXMLLayer
 			_lLog.AddLog(new TLogEntry_Internal(AEvent.Message, TLogTypes.log_error));
 		}
 		
-		private string ValidateStream(Stream AStream, XmlReaderSettings ASettings)
+		private string ValidateStream(TextReader AStream, XmlReaderSettings ASettings)
 		{
 			string lNamespace = string.Empty;
 			XmlParserContext newContext = new XmlParserContext(null, null, null, XmlSpace.None);
@@ -702,21 +702,17 @@ namespace nsXMLLayer
 				newSettings.Schemas = _XmlSchemaSet;
 				newSettings.ValidationType = ValidationType.Schema;
 				newSettings.ValidationEventHandler += new ValidationEventHandler(ValidateXMLDoc);
-				MemoryStream lMemStream = new MemoryStream();
+				StringReader lTextReader = new StringReader(AXMLStream);
 				try
 				{
-					XmlTextWriter lXMLWriter = new XmlTextWriter(lMemStream, System.Text.Encoding.Unicode);
-					lXMLWriter.WriteRaw(AXMLStream);
-					lXMLWriter.Flush();
-					lMemStream.Seek(0, SeekOrigin.Begin);
-					string newNamespace = ValidateStream(lMemStream, newSettings);
+					string newNamespace = ValidateStream(lTextReader, newSettings);
 					if(_bXmlValid)
 						ANamespace = newNamespace;
 					return _bXmlValid;
 				}
 				finally
 				{
-					lMemStream.Close();
+					lTextReader.Close();
 				}
 			}
 		}

@@ -13,6 +13,10 @@ namespace nsXMLLayer.nsTypes
 		/// Absteigend
 		/// </summary>
 		Descending,
+		/// <summary>
+		/// Schreibweisen der Aufrufer
+		/// </summary>
+		XML_ASC = Ascending, XML_DESC = Descending,
 	}
 
 	/// <summary>
@@ -28,6 +32,10 @@ namespace nsXMLLayer.nsTypes
 		/// Als Nummer
 		/// </summary>
 		xsdtNumber,
+		/// <summary>
+		/// Schreibweisen der Aufrufer
+		/// </summary>
+		XML_TEXT = xsdtText, XML_NUMBER = xsdtNumber,
 	}
 
 	public interface IXMLDocRead

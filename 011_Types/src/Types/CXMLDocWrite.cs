@@ -17,6 +17,12 @@ namespace nsXMLLayer.nsTypes
 		/// Format: ISO-8859-1
 		/// </summary>
 		xecISO,
+		/// <summary>
+		/// Schreibweisen der Aufrufer
+		/// </summary>
+		xml_Unicode = xecUTF16, Unicode = xecUTF16,
+		xml_Utf8 = xecUTF8, UTF8 = xecUTF8, xe_UTF8 = xecUTF8,
+		xml_Ansi = xecISO, ASCII = xecISO,
 	}
 
 	public interface IXMLDocWrite

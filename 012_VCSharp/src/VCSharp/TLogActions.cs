@@ -1,7 +1,6 @@
 namespace nsXMLLogServer.nsLogActions {
     using System;
     using System.Timers;
-    using nsXMLConfig;
     using nsXMLLayer;
     using nsXMLLayer.nsTypes;
     using nsXMLLogServer;

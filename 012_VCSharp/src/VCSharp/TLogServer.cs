@@ -3,6 +3,7 @@ namespace nsXMLLogServer.nsLogServer {
     using System.Collections;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
     using System.Runtime.InteropServices;
     using System.Security;
     using System.Security.Permissions;
@@ -10,7 +11,6 @@ namespace nsXMLLogServer.nsLogServer {
     using System.Threading;
     using System.Timers;
     using System.Xml;
-    using nsXMLConfig;
     using nsXMLLayer;
     using nsXMLLayer.nsTypes;
     using nsXMLLogServer.nsLogActions;
@@ -252,7 +252,7 @@ namespace nsXMLLogServer.nsLogServer {
                 IXMLNode iXMLNode;
                 bool m_blError = false;
                 for (int m_lnCounter = 0; m_lnCounter < m_lnLoschEintragAnzahl; m_lnCounter++) {
-                    iXMLNode = m_oXMLNodeListEintrag.GetByIndex(m_lnCounter);
+                    iXMLNode = m_oXMLNodeListEintrag.GetByIndex(0);
                     if (AXMLDoc.Write.DeleteNode(iXMLNode) == false) {
                         m_blError = true;
                     }
@@ -288,7 +288,7 @@ namespace nsXMLLogServer.nsLogServer {
                 DateTime dtMsgDate;
                 DateTime dtCurrentDate = System.DateTime.Now;
                 TimeSpan tsDifference;
-                foreach (IXMLNode m_oIXMLNode in m_oXMLNodeListEintrag) {
+                foreach (IXMLNode m_oIXMLNode in m_oXMLNodeListEintrag.Cast<IXMLNode>().ToList()) {
                     if (GetEntryDateAndTimeFromEntryNode(AXMLDoc.Read, m_oIXMLNode, out m_sMsgDate, out m_sMsgTime) == false) {
                         m_blCurrentNodeError = true;
                         continue;
@@ -465,7 +465,7 @@ namespace nsXMLLogServer.nsLogServer {
             string m_tmpFileName = currentProcess.MainModule.FileName;
             FileInfo m_oFileInfo = new FileInfo(m_tmpFileName);
             string m_tmpFileNamePath = m_oFileInfo.DirectoryName +
-                @"\" + cDUMPFILE_NAME_FIRSTPART + "_" +
+                Path.DirectorySeparatorChar + cDUMPFILE_NAME_FIRSTPART + "_" +
                 m_oDateTime.Year + "_" + m_oDateTime.Month + "_" +
                 m_oDateTime.Day + "-" + m_oDateTime.Hour + "_" +
                 m_oDateTime.Minute + "_" + m_oDateTime.Second + "_" +
@@ -659,7 +659,7 @@ namespace nsXMLLogServer.nsLogServer {
             try {
                 //nur Einträge mit eingestellten LogTyp werden aktualisiert
                 //das ist bei Dump-Files nicht so...
-                if (this._lstLogServerType == TLogServerType.lst_XMLFile) {
+                if (this._lstLogServerType == TLogServerType.lstXML) {
                     #region Xml-File
                     return this.UpdateXMLFile(m_LogEntrys);
                     #endregion

@@ -57,6 +57,7 @@ namespace nsXMLLayer
     public void Reset()
     {
       _iIndex = -1;
+      _XmlXPathNodeIterator = _XmlXPathNodeIteratorInit.Clone();
     }
 
     public bool MoveNext()
@@ -71,6 +72,7 @@ namespace nsXMLLayer
 
     public IEnumerator GetEnumerator()
     {
+      Reset();
       return this;
     }
 

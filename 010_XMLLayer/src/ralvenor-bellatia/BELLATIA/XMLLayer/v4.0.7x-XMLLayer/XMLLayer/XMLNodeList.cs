@@ -3,9 +3,7 @@ using System.Xml;
 using System.Collections;
 using nsXMLLogServer.nsTypes;
 using nsXMLLayer.nsTypes;
-using nsXMLLayer.nsLogTypes;
 using nsXMLLogServer.nsLogEntrys;
-using nsConsts = nsXMLLayer.nsConsts.ConstsXMLLayer;
 
 namespace nsXMLLayer
 {

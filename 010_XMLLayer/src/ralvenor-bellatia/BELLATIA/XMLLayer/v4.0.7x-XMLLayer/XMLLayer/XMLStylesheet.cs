@@ -5,9 +5,7 @@ using System.Xml.XPath;
 using System.IO;
 using nsXMLLogServer.nsTypes;
 using nsXMLLayer.nsTypes;
-using nsXMLLayer.nsLogTypes;
 using nsXMLLogServer.nsLogEntrys;
-using nsConsts = nsXMLLayer.nsConsts.ConstsXMLLayer;
 
 namespace nsXMLLayer
 {

@@ -1,0 +1,6 @@
+namespace nsXMLLayer.nsTypes
+{
+	public interface IXMLSchema : IXMLDoc
+	{
+	}
+}
