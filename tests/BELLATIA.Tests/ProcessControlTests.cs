@@ -28,7 +28,7 @@ namespace nsBELLATIA.nsTests
                     try { lpcControl.Stop(); } catch (ApplicationException) { }
                     Assert.Equal(TProcessState.psStopping, lpcControl.AktState);
                     Assert.Equal(-1, lpcControl.MemorySize);
-                    Assert.True(lpSleep.HasExited);
+                    Assert.True(lpSleep.WaitForExit(5000));
                 }
                 finally
                 {

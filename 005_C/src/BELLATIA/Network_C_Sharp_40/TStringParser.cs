@@ -116,7 +116,7 @@ namespace nsBELLATIA.nsNetwork {
 
 			//Falls nicht gefunden wird der ganze Stream zurückgegeben
 			if(lId == -1) {
-				int iStreamLength = (int)(AValue.Length-AValue.Position-1);
+				int iStreamLength = (int)(AValue.Length-AValue.Position);
 				byte[] bBytesBuffer2 = new byte[iStreamLength];
 				AValue.Read(bBytesBuffer2, 0, iStreamLength);
 				AValue.Seek(0, SeekOrigin.End);

@@ -294,6 +294,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
       try
       {
         swTarget.AutoFlush = false;
+        swTarget.NewLine = "\r\n"; // HTTP verlangt CRLF, auch wo Environment.NewLine nur LF ist
         
         // Response - Header
         //------------------

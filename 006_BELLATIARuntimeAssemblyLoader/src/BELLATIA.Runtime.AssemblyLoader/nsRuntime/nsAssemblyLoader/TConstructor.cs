@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using nsBELLATIA.nsParser;
 using nsXMLLogServer;
 using nsXMLLogServer.nsTypes;
 using nsXMLLogServer.nsLogEntrys;
@@ -23,7 +22,7 @@ namespace nsBELLATIA.nsRuntime.nsAssemblyLoader
         /// <param name="AConstructorInfo">ConstructorInfo des Konstruktors, welcher auszuführen ist.</param>
         /// <param name="AObjectRef">Referenz auf das zu erzeugende Objekt.</param>
         /// <param name="ALog">Eine Instanz, welche das ILog Interface implementiert.</param>
-        /// <exception cref="T:nsBELLATIA.nsParser.TExtArgumentNullException">
+        /// <exception cref="T:nsBELLATIA.nsRuntime.nsAssemblyLoader.TExtArgumentNullException">
         /// Wird ausgelöst wenn ein Argument den Wert <c>Nothing</c> hat und das Argument nicht auf <c>Nothing</c> gesetzt sein darf.
         /// </exception>
         public TConstructor(ConstructorInfo AConstructorInfo, TObjectRef AObjectRef, ILog ALog)

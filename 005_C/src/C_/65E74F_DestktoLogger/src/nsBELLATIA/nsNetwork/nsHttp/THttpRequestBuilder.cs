@@ -114,7 +114,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
             while (_msPostBuffer.Position < _msPostBuffer.Length)
             {
                 // Am Ende ist meistens noch ein `-- ` was hier aborfängt zu parsen
-                int iEndPos = TStringParser.IndexOf(_msPostBuffer, baEndSep);
+                long iEndPos = TStringParser.IndexOf(_msPostBuffer, baEndSep);
                 // ist das ende Gefunden dann ist komplett schluß
                 if (iEndPos == _msPostBuffer.Position)
                 {

@@ -1,0 +1,268 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using nsBELLATIA.nsNetwork;
+using nsBELLATIA.nsNetwork.nsHttp;
+using nsBELLATIA.nsNetwork.nsTcp;
+using nsXMLLogServer.nsLogServer;
+using nsXMLLogServer.nsTypes;
+using Xunit;
+
+namespace nsBELLATIA.nsTests
+{
+    /// <summary>
+    /// HTTP-Verbindung der Tests: antwortet mit Befehl, Dokument, Parametern und Datei-Längen.
+    /// </summary>
+    public class TTestHttpConnection : THttpConnection
+    {
+        public TTestHttpConnection(ILog ALog, Socket ASocketClient) : base(ALog, ASocketClient) { }
+
+        protected override void DoHTTPExecute(THttpRequestInfo AHttpRequest, THttpResponseInfo AHttpResponse, ILog ALog)
+        {
+            if (AHttpRequest.Document == "/fail") throw new InvalidOperationException("Handler-Fehler");
+            if (AHttpRequest.Document == "/redirect") { AHttpResponse.Redirect("/ziel"); return; }
+            if (AHttpRequest.Document == "/missing") { AHttpResponse.ResponseCode = THttpResponseInfo.HTTP_RSCODE_NOTFOUND; return; }
+            StringBuilder sbContent = new StringBuilder(AHttpRequest.Command + "|" + AHttpRequest.Document + "|");
+            foreach (THttpParam hpParam in AHttpRequest.Params) sbContent.Append(hpParam.Key + "=" + hpParam.Value + ";");
+            foreach (string sKey in AHttpRequest.FormData.Keys) sbContent.Append("|" + sKey + ":" + Encoding.ASCII.GetString((byte[])AHttpRequest.FormData[sKey]));
+            AHttpResponse.ContentType = "text/plain";
+            AHttpResponse.WriteContentText(sbContent.ToString());
+        }
+    }
+
+    public class TTestHttpServer : THttpServer
+    {
+        public TTestHttpServer(ILogServer ALogServer) : base(ALogServer) { }
+
+        protected override TConnectionFactory InitConnectionFactory(ILogServer ALogServer)
+        {
+            return new TConnectionFactory(ALogServer, typeof(TTestHttpConnection));
+        }
+    }
+
+    /// <summary>
+    /// Eigenes Zeilenprotokoll: jede Zeile kommt in Großbuchstaben zurück, "BYE" beendet; ohne Zeile ist die Anfrage gescheitert.
+    /// </summary>
+    public class TTestUpperConnection : TTcpConnection
+    {
+        public TTestUpperConnection(ILog ALog, Socket ASocketClient) : base(ALog, ASocketClient) { }
+
+        protected override bool DoProcessing()
+        {
+            StreamReader srIn = new StreamReader(new NetworkStream(_soClient, false), Encoding.ASCII);
+            int iLines = 0;
+            for (string sLine = srIn.ReadLine(); sLine != null && sLine != "BYE"; sLine = srIn.ReadLine(), iLines++)
+                _soClient.Send(Encoding.ASCII.GetBytes(sLine.ToUpper() + "\n"));
+            return iLines > 0;
+        }
+    }
+
+    public class TTestTcpServer : TTcpServer
+    {
+        public TTestTcpServer(ILogServer ALogServer) : base(ALogServer) { }
+
+        protected override TConnectionFactory InitConnectionFactory(ILogServer ALogServer)
+        {
+            return new TConnectionFactory(ALogServer, typeof(TTestUpperConnection));
+        }
+    }
+
+    public class NetworkTests
+    {
+        private static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
+
+        internal static ILogServer NewLog()
+        {
+            TLogConfig lcConfig = new TLogConfig();
+            lcConfig.RaiseExceptions = false;
+            return TCoLogServer.CreateLogServer(lcConfig);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener tlProbe = new TcpListener(IPAddress.Loopback, 0);
+            tlProbe.Start();
+            int iPort = ((IPEndPoint)tlProbe.LocalEndpoint).Port;
+            tlProbe.Stop();
+            return iPort;
+        }
+
+        private static T Start<T>(T AServer) where T : TTcpServer
+        {
+            AServer.ServerPort = FreePort();
+            Assert.True(AServer.Active());
+            return AServer;
+        }
+
+        private static Socket Connect(TTcpServer AServer)
+        {
+            Socket soClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            soClient.ReceiveTimeout = 15000;
+            soClient.Connect(IPAddress.Loopback, AServer.ServerPort);
+            return soClient;
+        }
+
+        // Liest eine Antwort (Header bis Leerzeile, dann Content-Length Bytes); null, wenn die Verbindung vorher endet
+        private static string Request(Socket ASocket, string ARequest)
+        {
+            ASocket.Send(Latin1.GetBytes(ARequest));
+            MemoryStream msHeader = new MemoryStream();
+            byte[] baByte = new byte[1];
+            while (!Latin1.GetString(msHeader.ToArray()).EndsWith("\r\n\r\n", StringComparison.Ordinal))
+            {
+                if (ASocket.Receive(baByte) == 0) return null;
+                msHeader.WriteByte(baByte[0]);
+            }
+            string sHeader = Latin1.GetString(msHeader.ToArray());
+            int iPos = sHeader.IndexOf("Content-Length:", StringComparison.Ordinal) + "Content-Length:".Length;
+            byte[] baBody = new byte[int.Parse(sHeader.Substring(iPos, sHeader.IndexOf("\r\n", iPos, StringComparison.Ordinal) - iPos))];
+            for (int iRead = 0; iRead < baBody.Length; )
+                iRead += ASocket.Receive(baBody, iRead, baBody.Length - iRead, SocketFlags.None);
+            return sHeader + Encoding.UTF8.GetString(baBody);
+        }
+
+        private static string Post(string AVersion, string AContentType, string ABody)
+        {
+            return "POST /post " + AVersion + "\r\nHost: localhost\r\nContent-Type: " + AContentType +
+                   "\r\nContent-Length: " + Latin1.GetByteCount(ABody) + "\r\n\r\n" + ABody;
+        }
+
+        [Fact]
+        public void W1_HttpServerAnswersGetFormPostMultipartWithKeepAliveAndClose()
+        {
+            TTestHttpServer hsServer = Start(new TTestHttpServer(NewLog()));
+            try
+            {
+                using (Socket soKeepAlive = Connect(hsServer))
+                {
+                    string sGet = Request(soKeepAlive, "GET /info?a=1&b=x%20y HTTP/1.1\r\nHost: localhost\r\n\r\n");
+                    Assert.StartsWith("HTTP/1.1 200 OK\r\n", sGet);
+                    Assert.Contains("Connection:Keep-Alive\r\n", sGet);
+                    Assert.Contains("Content-Type:text/plain\r\n", sGet);
+                    Assert.EndsWith("\r\n\r\nGET|/info|a=1;b=x y;", sGet);
+
+                    // zweite Anfrage auf derselben Verbindung, Formular mit Kodierung aus REQUESTENCODING
+                    string sForm = Request(soKeepAlive, Post("HTTP/1.1", "application/x-www-form-urlencoded", "x=hallo+welt&y=%C3%A4&REQUESTENCODING=utf-8"));
+                    Assert.EndsWith("POST|/post|x=hallo welt;y=\u00e4;REQUESTENCODING=utf-8;", sForm);
+                }
+
+                using (Socket soClose = Connect(hsServer))
+                {
+                    string sBody = "--GRENZE\r\nContent-Disposition: form-data; name=\"feld\"\r\n\r\nwert\r\n" +
+                                   "--GRENZE\r\nContent-Disposition: form-data; name=\"datei\"; filename=\"a.txt\"\r\nContent-Type: text/plain\r\n\r\nZeile1\r\nZeile2\r\n" +
+                                   "--GRENZE--\r\n";
+                    string sMultipart = Request(soClose, Post("HTTP/1.0", "multipart/form-data; boundary=GRENZE", sBody));
+                    Assert.Contains("Connection:close\r\n", sMultipart);
+                    Assert.EndsWith("POST|/post|feld=wert;datei=a.txt;|datei:Zeile1\r\nZeile2", sMultipart);
+                    Assert.Equal(0, soClose.Receive(new byte[1]));
+                }
+            }
+            finally
+            {
+                hsServer.InActive();
+            }
+        }
+
+        [Theory]
+        [InlineData("/missing", "HTTP/1.1 404 Nicht gefunden\r\n", "Content-Length:0\r\n")]
+        [InlineData("/redirect", "HTTP/1.1 302 Vorübergehend verschoben\r\n", "Location:/ziel\r\n")]
+        [InlineData("/fail", null, null)]
+        public void W1_HttpServerStatusCodesAndHandlerErrors(string ADocument, string AStatusLine, string AHeaderLine)
+        {
+            ILogServer lsLog = NewLog();
+            TTestHttpServer hsServer = Start(new TTestHttpServer(lsLog));
+            try
+            {
+                using (Socket soClient = Connect(hsServer))
+                {
+                    string sResponse = Request(soClient, "GET " + ADocument + " HTTP/1.0\r\n\r\n");
+                    if (AStatusLine == null)
+                    {
+                        // Ausnahme im Handler: keine Antwort, Verbindung wird geschlossen, Fehler im Log
+                        Assert.Null(sResponse);
+                        Assert.True(lsLog.GetLogFailureCounter() > 0);
+                        Assert.Contains("Handler-Fehler", FailureText(lsLog));
+                        return;
+                    }
+                    Assert.StartsWith(AStatusLine, sResponse);
+                    Assert.Contains(AHeaderLine, sResponse);
+                    Assert.EndsWith("\r\n\r\n", sResponse);
+                }
+            }
+            finally
+            {
+                hsServer.InActive();
+            }
+        }
+
+        private static string FailureText(ILogServer ALog)
+        {
+            StringBuilder sbAll = new StringBuilder();
+            foreach (TLogEntry leEntry in ALog.SearchLogPool(typeof(nsXMLLogServer.nsLogEntrys.TLogEntry_Internal)))
+                sbAll.Append(leEntry.CreateStringLog());
+            return sbAll.ToString();
+        }
+
+        [Fact]
+        public void W2_TcpServerRunsOwnProtocolAndLogsFailedRequests()
+        {
+            ILogServer lsLog = NewLog();
+            TTestTcpServer tsServer = Start(new TTestTcpServer(lsLog));
+            try
+            {
+                using (Socket soClient = Connect(tsServer))
+                {
+                    soClient.Send(Encoding.ASCII.GetBytes("hallo\nwelt\nBYE\n"));
+                    StreamReader srIn = new StreamReader(new NetworkStream(soClient, false), Encoding.ASCII);
+                    Assert.Equal("HALLO", srIn.ReadLine());
+                    Assert.Equal("WELT", srIn.ReadLine());
+                    Assert.Null(srIn.ReadLine());
+                }
+                Assert.DoesNotContain("Die Anfrage konnte nicht erfolgreich bearbeitet werden", FailureText(lsLog));
+
+                using (Socket soEmpty = Connect(tsServer))
+                {
+                    soEmpty.Send(Encoding.ASCII.GetBytes("BYE\n"));
+                    Assert.Equal(0, soEmpty.Receive(new byte[1]));
+                }
+                Assert.Contains("Die Anfrage konnte nicht erfolgreich bearbeitet werden", FailureText(lsLog));
+            }
+            finally
+            {
+                tsServer.InActive();
+            }
+        }
+
+        [Theory]
+        [InlineData("a&b", "&", "a", "b")]
+        [InlineData("key=", "=", "key", "")]
+        [InlineData("ohne", "&", "ohne", "")]
+        [InlineData("a&b", "", "", "a&b")]
+        [InlineData("", "&", "", "")]
+        public void W3_StringParserSplitsStringAtSeparator(string AValue, string ASeparator, string AExpected, string ARest)
+        {
+            Assert.Equal(AExpected, TStringParser.ExtractNextValue(ref AValue, ASeparator));
+            Assert.Equal(ARest, AValue);
+        }
+
+        [Fact]
+        public void W3_StringParserSplitsByteStreams()
+        {
+            MemoryStream msData = new MemoryStream(Latin1.GetBytes("xaab--rest"));
+            msData.Position = 1;
+            Assert.Equal(2, TStringParser.IndexOf(msData, Latin1.GetBytes("ab")));  // Teiltreffer "a" wird neu begonnen
+            Assert.Equal(1, msData.Position);                                        // Position bleibt erhalten
+            Assert.Equal(-1, TStringParser.IndexOf(msData, Latin1.GetBytes("zz")));
+
+            TStringParser.ExtractNextValue(msData, Latin1.GetBytes("--"));
+            Assert.Equal(6, msData.Position);                                        // hinter dem Trenner
+            Assert.Equal("rest", Latin1.GetString(TStringParser.ExtractNextValue(msData, Latin1.GetBytes("--"))));
+            Assert.Equal(msData.Length, msData.Position);
+
+            Assert.Equal("a\r\nb", Latin1.GetString(TStringParser.ExtractCutLast(Latin1.GetBytes("a\r\nb\r\nc"), Latin1.GetBytes("\r\n"))));
+            Assert.Equal("abc", Latin1.GetString(TStringParser.ExtractCutLast(Latin1.GetBytes("abc"), Latin1.GetBytes("\r\n"))));
+        }
+    }
+}
