@@ -59,7 +59,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsModelFramework.nsPersistence
       }
       catch(Exception e)
       {
-        throw new TPersistenceException(TModelWriterRES.WriteToStream, e);
+        throw new TPersistenceException(TModelWriterRES.Exception_WriteToStream, e);
       }
     }
 

@@ -25,6 +25,8 @@ namespace nsBELLATIA.nsFramework.ns20.nsModelFramework.nsModel
   public enum TNodeEventType
   {
     Add,
-    Remove
+    Remove,
+    Added = Add,
+    Removed = Remove
   }
 }
