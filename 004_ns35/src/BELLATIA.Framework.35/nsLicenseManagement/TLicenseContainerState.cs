@@ -55,12 +55,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
                     }
                 }
 
-                if (currentLicenseFound)
-                    return false;
+                if (!currentLicenseFound)
+                    return true;
             }
-
-            if (_licenses.Except(AIOtherState._licenses).Count() > 0)
-                return true;
 
             return false;
         }

@@ -18,6 +18,11 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D {
 		private double _dY;
 		private double _dZ;
 
+		/// <summary>
+		/// Der Ursprung des Koordinatensystems.
+		/// </summary>
+		public static readonly TPoint3D Zero = new TPoint3D();
+
 		public TPoint3D() { }
 
 		/// <summary>
@@ -96,6 +101,73 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D {
 			}
 
 			return _dX == AIOther._dX && _dY == AIOther._dY && _dZ == AIOther._dZ;
+		}
+
+		public Boolean IsEqualTo(TPoint3D AIPoint3D) {
+			return IsEqualTo(AIPoint3D, 0.001);
+		}
+
+		public Boolean IsEqualTo(TPoint3D AIPoint3D, double AIPrecision) {
+			if (Math.Abs(_dX - AIPoint3D.X) > AIPrecision) {
+				return false;
+			}
+
+			if (Math.Abs(_dY - AIPoint3D.Y) > AIPrecision) {
+				return false;
+			}
+
+			if (Math.Abs(_dZ - AIPoint3D.Z) > AIPrecision) {
+				return false;
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Liefert ein String-Repräsentation dieses Punktes zurück.
+		/// </summary>
+		/// <returns>Die String-Repräsentation dieses Punktes.</returns>
+		public override String ToString() {
+			return String.Format("{0},{1},{2}", _dX, _dY, _dZ);
+		}
+
+		/// <summary>
+		/// Dreht einen Punkt um die X-Achse
+		/// </summary>
+		/// <param name="AIAngle">Gibt den Drehwinkel um die X-Achse im Bogenmaß an.</param>
+		/// <returns>Neuer Punkt nach Drehung</returns>
+		public TPoint3D RotateX(Double AIAngle) {
+			Double dNewX = _dX;
+			Double dNewY = _dY * Math.Cos(AIAngle) - _dZ * Math.Sin(AIAngle);
+			Double dNewZ = _dY * Math.Sin(AIAngle) + _dZ * Math.Cos(AIAngle);
+
+			return new TPoint3D(dNewX, dNewY, dNewZ);
+		}
+
+		/// <summary>
+		/// Dreht einen Punkt um die Y-Achse
+		/// </summary>
+		/// <param name="AIAngle">Gibt den Drehwinkel um die Y-Achse im Bogenmaß an.</param>
+		/// <returns>Neuer Punkt nach Drehung</returns>
+		public TPoint3D RotateY(Double AIAngle) {
+			Double dNewX = _dX * Math.Cos(AIAngle) + _dZ * Math.Sin(AIAngle);
+			Double dNewY = _dY;
+			Double dNewZ = -1 * _dX * Math.Sin(AIAngle) + _dZ * Math.Cos(AIAngle);
+
+			return new TPoint3D(dNewX, dNewY, dNewZ);
+		}
+
+		/// <summary>
+		/// Dreht einen Punkt um die Z-Achse
+		/// </summary>
+		/// <param name="AIAngle">Gibt den Drehwinkel um die Z-Achse im Bogenmaß an.</param>
+		/// <returns>Neuer Punkt nach Drehung</returns>
+		public TPoint3D RotateZ(Double AIAngle) {
+			Double dNewX = _dX * Math.Cos(AIAngle) - _dY * Math.Sin(AIAngle);
+			Double dNewY = _dX * Math.Sin(AIAngle) + _dY * Math.Cos(AIAngle);
+			Double dNewZ = _dZ;
+
+			return new TPoint3D(dNewX, dNewY, dNewZ);
 		}
 
 		/// <summary>

@@ -9,6 +9,31 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
     public sealed class TLicenseException : TErrorCodeException
     {
         /// <summary>
+        /// Instance codes of the licence factory.
+        /// </summary>
+        internal enum ExceptionLevel : uint { WARNING = 1, LICENSE_FAILURE = 2 }
+
+        /// <summary>
+        /// Exception codes: a wrong call (null or empty argument) or an internal error.
+        /// </summary>
+        internal enum TExceptionLevel : uint { Internal = 10, Call = 11 }
+
+        /// <summary>
+        /// Class codes.
+        /// </summary>
+        internal enum TExceptionLocation : uint { ActivationManager = 27 }
+
+        /// <summary>
+        /// Instance codes of TActivationManager.
+        /// </summary>
+        internal enum TActivationManagerExceptionMessage : uint
+        {
+            ProductIDNullOrEmtpy = 1, ProductVersionNullOrEmpty, ApplicationNameNullOrEmpty, LicenseNamespaceNullOrEmpty,
+            CorporationNullOrEmpty, RequestSettingsError, InvalidRequestPath, GenerateRequestError, InvalidResponsePath,
+            ProcessResponseError, InvalidLicenseResponse, ActivationUrlNullOrEmpty, ActivationError
+        }
+
+        /// <summary>
         /// Serialization Constructor.
         /// </summary>
         /// <param name="AIInfo">Serialization Info.</param>
@@ -58,6 +83,21 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
             base(AIExceptionCode, AIClassCode, AIInstanceCode, AIMessage)
         {
 
+        }
+
+        internal TLicenseException(TExceptionLevel AILevel, TExceptionLocation AILocation, uint AIInstanceCode, string AIMessage = null) :
+            base((uint)AILevel, (uint)AILocation, AIInstanceCode, AIMessage)
+        {
+        }
+
+        internal TLicenseException(TExceptionLevel AILevel, TExceptionLocation AILocation, uint AIInstanceCode, Exception AIInnerException) :
+            base((uint)AILevel, (uint)AILocation, AIInstanceCode, AIInnerException)
+        {
+        }
+
+        internal TLicenseException(eLicenseError AIError, eLicenseObject AIObject, int AIInstanceCode) :
+            base((uint)AIError, (uint)AIObject, (uint)AIInstanceCode)
+        {
         }
     }
 }

@@ -159,6 +159,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsData
         /// <exception cref="ArgumentNullException">If <paramref name="AValue"/> is null and if value type is class.</exception>
         public void Append(TypeObjectStorage AValue)
         {
+            SpinWait.SpinUntil(() => Executing || !IsRunning);
             lock (_oLock)
             {
                 if (!IsRunning)

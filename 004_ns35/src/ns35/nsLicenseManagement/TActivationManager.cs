@@ -44,7 +44,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
             {
                 //Lizenzen validieren
                 sErrorMessage = String.Empty;
-                if (!lic.Validate(licContainer.Product, out sErrorMessage))
+                if (!lic.Validate(licContainer.Product, ref sErrorMessage))
                 {
                     throw new TLicenseException(TLicenseException.TExceptionLevel.Internal,
                         TLicenseException.TExceptionLocation.ActivationManager, (UInt32)TLicenseException.TActivationManagerExceptionMessage.InvalidLicenseResponse, sErrorMessage);

@@ -313,7 +313,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
             Xml.XmlElement AILicenseListBackup)
         {
             RemoveBackupableLicenseTypes(AIParent, AILicenseListCurrent);
-            AppendBackupableLicenseTypes(AIParent, AILicenseListBackup);
+            AppendBackupableLicenseTypes(AILicenseListCurrent, AILicenseListBackup);
         }
 
         private void RestoreCompleteBackup(Xml.XmlElement AIParent, Xml.XmlElement AILicenseListRemove, 
@@ -325,11 +325,11 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
 
         private void RemoveBackupableLicenseTypes(Xml.XmlElement AIParent, Xml.XmlElement AILicenseList)
         {
-            foreach (Xml.XmlElement lLicenseElement in AILicenseList)
+            foreach (Xml.XmlElement lLicenseElement in AILicenseList.OfType<Xml.XmlElement>().ToArray())
             {
                 if (IsBackupableLicenseType(lLicenseElement))
                 {
-                    AIParent.RemoveChild(lLicenseElement);
+                    AILicenseList.RemoveChild(lLicenseElement);
                 }
             }
         }
@@ -340,7 +340,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
             {
                 if (IsBackupableLicenseType(lLicenseElement))
                 {
-                    AIParent.AppendChild(lLicenseElement);
+                    AIParent.AppendChild(AIParent.OwnerDocument.ImportNode(lLicenseElement, true));
                 }
             }
         }

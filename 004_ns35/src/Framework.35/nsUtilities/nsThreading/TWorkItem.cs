@@ -211,7 +211,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsThreading
 		public void AbortAndWaitForTermination()
 		{
 			Abort();
-			_threadAbortedSignal.WaitOne();
+			if (_thread != null) _thread.Join();
 		}
 
 		public void Join()

@@ -6,7 +6,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Collections.Generic;
 
-using nsBELLATIA.nsFramework.ns20.nsExceptionHandling;
 using nsBELLATIA.nsFramework.ns35.nsExceptionHandling;
 
 namespace nsBELLATIA.nsFramework.ns35.nsResourceHandling {

@@ -200,13 +200,14 @@ namespace nsBELLATIA.nsFramework.ns35.nsResourceHandling
                 _dataTable.AddRowValueForCulture(lBamlResourceKey, lEntryValue.Content, AIResourceCulture);
             }//while
         }
-        private string BuildBamlResourceEntryKey(string AIResourceFileKey, string AIResourceKey, BamlLocalizableResourceKey AIEntryKey)
+        private string BuildBamlResourceEntryKey(string AIResourceFileKey, string AIResourceKey, object AIEntryKey) // object: no WPF type in the signature, the handler is serialized into its domain
         {
+            BamlLocalizableResourceKey lEntryKey = (BamlLocalizableResourceKey)AIEntryKey;
             StringBuilder lResult = new StringBuilder(AIResourceFileKey);
             lResult.Append("/" + AIResourceKey);
-            lResult.Append("/" + AIEntryKey.Uid);
-            lResult.Append("/" + AIEntryKey.ClassName);
-            lResult.Append("/" + AIEntryKey.PropertyName);
+            lResult.Append("/" + lEntryKey.Uid);
+            lResult.Append("/" + lEntryKey.ClassName);
+            lResult.Append("/" + lEntryKey.PropertyName);
             return lResult.ToString();
         }
         private void ReadResxResource(IDictionaryEnumerator AIResource, string AIResourceFileKey, CultureInfo AIResourceCulture)
