@@ -97,30 +97,16 @@ namespace nsBELLATIA.nsTests
         [Fact]
         public void F3_ProcessControl20AttachesStopsReportsStartFailureAndWaitsForIdle()
         {
-            FileInfo lfiSleep = new FileInfo(Path.Combine(Path.GetTempPath(), "bpc" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".exe"));
-            File.Copy("/usr/bin/sleep", lfiSleep.FullName);
-            ProcessStartInfo lpsiSleep = new ProcessStartInfo(lfiSleep.FullName, "60");
-            lpsiSleep.UseShellExecute = false;
-            using (Process lpSleep = Process.Start(lpsiSleep))
+            ProcessControlTests.WithRunningExe(delegate(FileInfo lfiSleep, Process lpSleep)
             {
-                try
-                {
-                    System.Threading.Thread.Sleep(300);
-                    TProcessControl20 lpcControl = new TProcessControl20(lfiSleep);
-                    Assert.Equal(TProcessState20.psRunning, lpcControl.AktState);
-                    Assert.True(lpcControl.MemorySize >= 0 && lpcControl.MaxMemorySize >= 0);
-                    // CloseMainWindow ends it under Mono; CloseApp then fails, user32 is absent here
-                    Assert.StartsWith("Server konnte nicht angehalten bzw. beendet werden!", Assert.Throws<ApplicationException>(() => lpcControl.Stop()).Message);
-                    Assert.Equal(TProcessState20.psStopping, lpcControl.AktState);
-                    Assert.True(lpSleep.WaitForExit(5000));
-                }
-                finally
-                {
-                    if (!lpSleep.HasExited) lpSleep.Kill();
-                    lpSleep.WaitForExit();
-                    lfiSleep.Delete();
-                }
-            }
+                TProcessControl20 lpcControl = new TProcessControl20(lfiSleep);
+                Assert.Equal(TProcessState20.psRunning, lpcControl.AktState);
+                Assert.True(lpcControl.MemorySize >= 0 && lpcControl.MaxMemorySize >= 0);
+                // CloseMainWindow ends it under Mono; CloseApp then fails, user32 is absent here
+                Assert.StartsWith("Server konnte nicht angehalten bzw. beendet werden!", Assert.Throws<ApplicationException>(() => lpcControl.Stop()).Message);
+                Assert.Equal(TProcessState20.psStopping, lpcControl.AktState);
+                Assert.True(lpSleep.WaitForExit(5000));
+            });
             TProcessControl20 lpcMissing = new TProcessControl20(new FileInfo("/usr/bin/nicht-vorhanden"));
             ApplicationException leStart = Assert.Throws<ApplicationException>(() => lpcMissing.Start());
             Assert.StartsWith("Server konnte nicht gestartet werden!", leStart.Message);

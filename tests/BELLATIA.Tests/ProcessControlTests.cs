@@ -8,8 +8,8 @@ namespace nsBELLATIA.nsTests
 {
     public class ProcessControlTests
     {
-        [Fact]
-        public void F3_AttachesToRunningProcessAndStopsIt()
+        /// <summary>Runs AIAction while a copy of sleep runs under a name ending in .exe, as a Windows program has.</summary>
+        internal static void WithRunningExe(Action<FileInfo, Process> AIAction)
         {
             FileInfo lfiSleep = new FileInfo(Path.Combine(Path.GetTempPath(), "bsl" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".exe"));
             File.Copy("/usr/bin/sleep", lfiSleep.FullName);
@@ -20,15 +20,7 @@ namespace nsBELLATIA.nsTests
                 try
                 {
                     System.Threading.Thread.Sleep(300);
-                    TProcessControl lpcControl = new TProcessControl(lfiSleep);
-                    Assert.False(lpcControl.IsService);
-                    Assert.Equal(TProcessState.psRunning, lpcControl.AktState);
-                    Assert.True(lpcControl.MemorySize >= 0 && lpcControl.MaxMemorySize >= 0);
-                    // CloseMainWindow ends it; CloseApp then fails here, user32 is absent under Mono
-                    try { lpcControl.Stop(); } catch (ApplicationException) { }
-                    Assert.Equal(TProcessState.psStopping, lpcControl.AktState);
-                    Assert.Equal(-1, lpcControl.MemorySize);
-                    Assert.True(lpSleep.WaitForExit(5000));
+                    AIAction(lfiSleep, lpSleep);
                 }
                 finally
                 {
@@ -37,6 +29,23 @@ namespace nsBELLATIA.nsTests
                     lfiSleep.Delete();
                 }
             }
+        }
+
+        [Fact]
+        public void F3_AttachesToRunningProcessAndStopsIt()
+        {
+            WithRunningExe(delegate(FileInfo lfiSleep, Process lpSleep)
+            {
+                TProcessControl lpcControl = new TProcessControl(lfiSleep);
+                Assert.False(lpcControl.IsService);
+                Assert.Equal(TProcessState.psRunning, lpcControl.AktState);
+                Assert.True(lpcControl.MemorySize >= 0 && lpcControl.MaxMemorySize >= 0);
+                // CloseMainWindow ends it; CloseApp then fails here, user32 is absent under Mono
+                try { lpcControl.Stop(); } catch (ApplicationException) { }
+                Assert.Equal(TProcessState.psStopping, lpcControl.AktState);
+                Assert.Equal(-1, lpcControl.MemorySize);
+                Assert.True(lpSleep.WaitForExit(5000));
+            });
             TProcessControl lpcNone = new TProcessControl(new FileInfo("/usr/bin/nicht-vorhanden"));
             Assert.Equal(TProcessState.psStopping, lpcNone.AktState);
             lpcNone.Stop();
