@@ -1,30 +1,22 @@
 using System.IO;
-using System.IO.Compression;
+using nsBELLATIA.nsFramework.ns20.nsCryptography;
 
 namespace nsBELLATIA.nsCryptography
 {
   /// <summary>
-  /// Packen/Entpacken (GZip) von Streams
+  /// Packen/Entpacken (GZip) von Streams, über TCryptographyCompress
   /// </summary>
   public class TCompressCryptography
   {
     public static MemoryStream ZipData(MemoryStream AStream)
     {
-      MemoryStream msResult = new MemoryStream();
-      using (GZipStream gzZip = new GZipStream(msResult, CompressionMode.Compress, true))
-        gzZip.Write(AStream.ToArray(), 0, (int)AStream.Length);
-      msResult.Seek(0, SeekOrigin.Begin);
-      return msResult;
+      AStream.Seek(0, SeekOrigin.Begin);
+      return TCryptographyCompress.CompressData(AStream);
     }
 
     public static MemoryStream UnZipData(MemoryStream AStream)
     {
-      MemoryStream msResult = new MemoryStream();
-      AStream.Seek(0, SeekOrigin.Begin);
-      using (GZipStream gzUnzip = new GZipStream(AStream, CompressionMode.Decompress, true))
-        gzUnzip.CopyTo(msResult);
-      msResult.Seek(0, SeekOrigin.Begin);
-      return msResult;
+      return new MemoryStream(TCryptographyCompress.DecompressData(AStream.ToArray()));
     }
   }
 }
