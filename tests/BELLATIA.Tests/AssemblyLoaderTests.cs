@@ -23,10 +23,19 @@ namespace nsBELLATIA.nsTests
             Count = ACount;
         }
 
+        public int Doppelt { get { return Count * 2; } }
+
         public int Add(int AValue)
         {
             Count += AValue;
             return Count;
+        }
+
+        public int Summe(int[] AValues)
+        {
+            int iSumme = 0;
+            foreach (int iValue in AValues) iSumme += iValue;
+            return iSumme;
         }
     }
 
@@ -67,6 +76,12 @@ namespace nsBELLATIA.nsTests
             Assert.True(meAdd.Execute());
             Assert.Equal(10, meAdd.Result);
             Assert.Equal(10, fiCount.Value);
+            Assert.Equal(3, clTarget.FieldList.Count);                                            // zwei Felder und die Eigenschaft
+            Assert.Equal(20, clTarget.FieldList.getFieldByName("Doppelt").Value);
+            TMethod meSumme = clTarget.MethodList.getMethodByName("Summe");
+            meSumme.ArgumentList[0].Value = new int[] { 1, 2, 3 };                                 // Array-Argument
+            Assert.True(meSumme.Execute());
+            Assert.Equal(6, meSumme.Result);
             Assert.Equal(0, lsLog.GetLogFailureCounter());
 
             // Strong-Name-Prüfung: passender Public-Key lädt, fremder wird abgewiesen

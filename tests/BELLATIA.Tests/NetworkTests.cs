@@ -133,12 +133,18 @@ namespace nsBELLATIA.nsTests
         public void W1_HttpServerAnswersGetFormPostMultipartWithKeepAliveAndClose()
         {
             TTestHttpServer hsServer = Start(new TTestHttpServer(NewLog()));
+            string sTZ = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");   // Ortszeit ungleich GMT
+            TimeZoneInfo.ClearCachedData();
             try
             {
                 using (Socket soKeepAlive = Connect(hsServer))
                 {
                     string sGet = Request(soKeepAlive, "GET /info?a=1&b=x%20y HTTP/1.1\r\nHost: localhost\r\n\r\n");
                     Assert.StartsWith("HTTP/1.1 200 OK\r\n", sGet);
+                    int iDate = sGet.IndexOf("Date:", StringComparison.Ordinal) + "Date:".Length;
+                    DateTime dtDate = DateTime.ParseExact(sGet.Substring(iDate, sGet.IndexOf("\r\n", iDate, StringComparison.Ordinal) - iDate), "r", System.Globalization.CultureInfo.InvariantCulture);
+                    Assert.True(Math.Abs((dtDate - DateTime.UtcNow).TotalMinutes) < 5, "Date: " + dtDate);
                     Assert.Contains("Connection:Keep-Alive\r\n", sGet);
                     Assert.Contains("Content-Type:text/plain\r\n", sGet);
                     Assert.EndsWith("\r\n\r\nGET|/info|a=1;b=x y;", sGet);
@@ -150,17 +156,22 @@ namespace nsBELLATIA.nsTests
 
                 using (Socket soClose = Connect(hsServer))
                 {
-                    string sBody = "--GRENZE\r\nContent-Disposition: form-data; name=\"feld\"\r\n\r\nwert\r\n" +
+                    // Multipart-Werte kommen unverändert an, in der Kodierung aus REQUESTENCODING ("\u00c3\u00a4" sind die UTF-8-Bytes von ä)
+                    string sBody = "--GRENZE\r\nContent-Disposition: form-data; name=\"feld\"\r\n\r\na+b%41\r\n" +
+                                   "--GRENZE\r\nContent-Disposition: form-data; name=\"umlaut\"\r\n\r\n\u00c3\u00a4\r\n" +
+                                   "--GRENZE\r\nContent-Disposition: form-data; name=\"REQUESTENCODING\"\r\n\r\nutf-8\r\n" +
                                    "--GRENZE\r\nContent-Disposition: form-data; name=\"datei\"; filename=\"a.txt\"\r\nContent-Type: text/plain\r\n\r\nZeile1\r\nZeile2\r\n" +
                                    "--GRENZE--\r\n";
                     string sMultipart = Request(soClose, Post("HTTP/1.0", "multipart/form-data; boundary=GRENZE", sBody));
                     Assert.Contains("Connection:close\r\n", sMultipart);
-                    Assert.EndsWith("POST|/post|feld=wert;datei=a.txt;|datei:Zeile1\r\nZeile2", sMultipart);
+                    Assert.EndsWith("POST|/post|feld=a+b%41;umlaut=\u00e4;REQUESTENCODING=utf-8;datei=a.txt;|datei:Zeile1\r\nZeile2", sMultipart);
                     Assert.Equal(0, soClose.Receive(new byte[1]));
                 }
             }
             finally
             {
+                Environment.SetEnvironmentVariable("TZ", sTZ);
+                TimeZoneInfo.ClearCachedData();
                 hsServer.InActive();
             }
         }
@@ -256,7 +267,7 @@ namespace nsBELLATIA.nsTests
             Assert.Equal(1, msData.Position);                                        // Position bleibt erhalten
             Assert.Equal(-1, TStringParser.IndexOf(msData, Latin1.GetBytes("zz")));
 
-            TStringParser.ExtractNextValue(msData, Latin1.GetBytes("--"));
+            Assert.Equal("aab", Latin1.GetString(TStringParser.ExtractNextValue(msData, Latin1.GetBytes("--"))));
             Assert.Equal(6, msData.Position);                                        // hinter dem Trenner
             Assert.Equal("rest", Latin1.GetString(TStringParser.ExtractNextValue(msData, Latin1.GetBytes("--"))));
             Assert.Equal(msData.Length, msData.Position);

@@ -38,6 +38,13 @@ namespace nsBELLATIA.nsTests
             Assert.True(ltmManager.WaitForClose(5));
             Assert.Null(ltmManager.AddWorkitem(delegate(object AParam) { return null; }, null));
             ltmManager.Close();
+
+            // WaitForClose also waits for the items that are still queued
+            TThreadManager ltmFresh = new TThreadManager(1);
+            TThreadManagerWorkitem lwiQueued = ltmFresh.AddWorkitem(delegate(object AParam) { Thread.Sleep(50); return null; }, null);
+            Assert.True(ltmFresh.WaitForClose(10));
+            Assert.Equal(TThreadManagerWorkitemState.tmwsProcessed, lwiQueued.State);
+            ltmFresh.Close();
         }
 
         [Fact]

@@ -178,10 +178,13 @@ namespace nsBELLATIA.nsThreadManager
 
                     while (_iRunningThreads < _iMaxThreads)
                     {
+                        // vor dem Entnehmen zählen, damit WaitForClose kein Workitem zwischen Queue und Thread übersieht
+                        Interlocked.Increment(ref _iRunningThreads);
                         TThreadManagerWorkitem oWorkitem = GetNextWorkitem();
 
                         if (oWorkitem == null)
                         {
+                            Interlocked.Decrement(ref _iRunningThreads);
                             break;
                         }
 
@@ -189,11 +192,11 @@ namespace nsBELLATIA.nsThreadManager
                         {
                             if (oWorkitem.State == TThreadManagerWorkitemState.tmwsCancel)
                             {
+                                Interlocked.Decrement(ref _iRunningThreads);
                                 continue;
                             }
                             else
                             {
-                                Interlocked.Increment(ref _iRunningThreads);
                                 oWorkitem._thWorkingThread.Start(oWorkitem);
                             }
                         }
@@ -265,7 +268,7 @@ namespace nsBELLATIA.nsThreadManager
             _bWaitForClose = true;
             DateTime oStart = DateTime.Now;
 
-            while (_iRunningThreads > 0)
+            while (_qWorkitems.Count > 0 || _iRunningThreads > 0)
             {
                 Thread.Sleep(100);
 

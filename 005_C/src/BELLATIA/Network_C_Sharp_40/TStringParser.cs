@@ -124,7 +124,7 @@ namespace nsBELLATIA.nsNetwork {
 			}
 
 			//Die Zeichen lesen die bis zur Sequenz vorkommen
-			int iBytesToRead = (int)(lId - AValue.Position + 2);
+			int iBytesToRead = (int)(lId - AValue.Position);
 			byte[] bBytesBuffer = new byte[iBytesToRead];
 			AValue.Read(bBytesBuffer, 0, iBytesToRead);
       

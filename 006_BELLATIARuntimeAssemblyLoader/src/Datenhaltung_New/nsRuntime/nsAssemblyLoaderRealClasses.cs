@@ -42,10 +42,14 @@ namespace nsBELLATIA
                     }
 
                     _i_lLog = ALog;
-                    _a_fFields = new TField[AFieldsInfo.Length];
+                    _a_fFields = new TField[AFieldsInfo.Length + APropertiesInfo.Length];
                     foreach(FieldInfo FieldInfo_Actually in AFieldsInfo)
                     {
                         _a_fFields[Array.IndexOf(AFieldsInfo, FieldInfo_Actually)] = new TField(FieldInfo_Actually, AObjectRef, ALog);
+                    }
+                    foreach(PropertyInfo PropertyInfo_Actually in APropertiesInfo)
+                    {
+                        _a_fFields[AFieldsInfo.Length + Array.IndexOf(APropertiesInfo, PropertyInfo_Actually)] = new TField(PropertyInfo_Actually, AObjectRef, ALog);
                     }
                 }
 
@@ -742,7 +746,7 @@ namespace nsBELLATIA
                 {
                     Type typeMustValue = _piParaInfo.ParameterType;
 
-                    if(typeMustValue.HasElementType)
+                    if(typeMustValue.IsByRef)
                     {
                         typeMustValue = _piParaInfo.ParameterType.GetElementType(); 
                     }

@@ -250,7 +250,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
         return;
 
       DateTimeFormatInfo dtfi = CultureInfo.InvariantCulture.DateTimeFormat;
-      string             rfcDate =  AValue.ToString(dtfi.RFC1123Pattern, dtfi);
+      string             rfcDate =  AValue.ToUniversalTime().ToString(dtfi.RFC1123Pattern, dtfi);
 
       AStreamWriter.WriteLine(AName + ":" + rfcDate);
     }

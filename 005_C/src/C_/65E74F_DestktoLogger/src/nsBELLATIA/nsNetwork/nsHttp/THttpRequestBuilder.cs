@@ -151,7 +151,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
                 // Files haben zwei "; " zusätzlich
                 if (sSeg3.Length == 0)
                 {
-                    string sParValue = Encoding.GetEncoding(HTTP_DEFAULT_ENCODING).GetString(bData );
+                    string sParValue = HttpUtility.UrlEncode(bData);
                     AddParamString(sParName, sParValue );
                 }
                 else
