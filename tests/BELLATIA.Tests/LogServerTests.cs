@@ -125,6 +125,32 @@ namespace nsBELLATIA.nsTests
             }
         }
 
+        [Theory]
+        [InlineData(".xml")]
+        [InlineData(".log")]
+        public void G1_DefaultSettings_EachFlushOfAnOldLogGoesToTheNextSuffix(string AExtension)
+        {
+            string lsDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string lsFile = Path.Combine(lsDir, "log" + AExtension);
+            try
+            {
+                ILogServerDispatcher llLog = AExtension == ".xml" ? TCoLogServer.CreateXMLLogServer(lsFile, NewConfig()) : TCoLogServer.CreateTxtLogServer(lsFile, NewConfig());
+                for (int i = 0; i < 3; i++)
+                {
+                    llLog.AddLog(new TLogEntry_Internal("Flush {0}", TLogTypes.Info, i.ToString()));
+                    Assert.Equal(1, llLog.UpdateLogDaten());
+                }
+                Assert.Contains("Flush 0", File.ReadAllText(lsFile));
+                Assert.Contains("Flush 1", File.ReadAllText(Path.Combine(lsDir, "log_1" + AExtension)));
+                Assert.Contains("Flush 2", File.ReadAllText(Path.Combine(lsDir, "log_2" + AExtension)));
+                Assert.Equal(0, llLog.GetLogFailureCounter());
+            }
+            finally
+            {
+                Directory.Delete(lsDir, true);
+            }
+        }
+
         [Fact]
         public void G1_XmlFile_DropsOldAndSurplusEntries()
         {
@@ -188,25 +214,39 @@ namespace nsBELLATIA.nsTests
         public void G2_ConfigIsSavedBesideTheMainModuleAndLoadedByNewServers()
         {
             string lsFile = Process.GetCurrentProcess().MainModule.FileName + ".XMLLogServer.config";
+            byte[] lbFound = File.Exists(lsFile) ? File.ReadAllBytes(lsFile) : null;
+            string lsEventLog = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + lsEventLog);   // Monos Datei-EventLog
             try
             {
                 ILogConfig lcConfig = TCoLogServer.CreateLogServer(null).LogConfig;
                 lcConfig.NewConfig();
                 lcConfig.MaxLogPoolSize = 1234;
                 lcConfig.DeleteEntryCount = 7;
+                lcConfig.WriteAppEventLog = true;
                 Assert.Null(lcConfig.SaveConfig());
                 Assert.True(File.Exists(lsFile));
 
-                ILogConfig lcLoaded = TCoLogServer.CreateLogServer(null).LogConfig;
+                ILogServerDispatcher llLoaded = TCoLogServer.CreateLogServer(null);
+                ILogConfig lcLoaded = llLoaded.LogConfig;
                 Assert.Equal(1234, lcLoaded.MaxLogPoolSize);
                 Assert.Equal(7, lcLoaded.DeleteEntryCount);
                 Assert.True(lcLoaded.RaiseExceptions);
+                // die Aktionen folgen der geladenen Einstellung: der Eintrag steht im EventLog
+                llLoaded.AddLog(new TLogEntry_Internal("aus der Einstellungsdatei", TLogTypes.Info));
+                Assert.Contains("aus der Einstellungsdatei", File.ReadAllText(Path.Combine(lsEventLog, "Application", "1.log")));
                 lcLoaded.NewConfig();
                 Assert.Equal(500000, lcLoaded.MaxLogPoolSize);
             }
             finally
             {
-                File.Delete(lsFile);
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+                if (Directory.Exists(lsEventLog))
+                    Directory.Delete(lsEventLog, true);
+                if (lbFound == null)
+                    File.Delete(lsFile);
+                else
+                    File.WriteAllBytes(lsFile, lbFound);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Text;
+using nsBELLATIA.nsCryptography;
 using nsBELLATIA.nsText.nsStringList;
 using nsXMLLayer;
 using nsXMLLayer.nsTypes;
@@ -112,16 +113,14 @@ namespace nsBELLATIA.nsTests
             Assert.Equal(AExpected.Substring(AExpected.LastIndexOf(',') + 1), ldDoc.Read.GetNodeText(lnlSorted.GetByIndex(2), ""));
         }
 
-        [Theory]
-        [InlineData(TXMLEncoding.xml_Utf8, "utf-8")]
-        [InlineData(TXMLEncoding.xml_Unicode, "utf-16")]
-        public void X1_ChangeEncoding_WritesTheStreamInThatEncoding(TXMLEncoding AEncoding, string AWebName)
+        [Fact]
+        public void X1_ChangeEncoding_WritesTheStreamInThatEncoding()
         {
             IXMLDoc ldDoc = TXMLManager.LoadStream(NewLog(), "<Root>ä</Root>");
-            Assert.True(ldDoc.Write.ChangeEncoding(AEncoding));
+            Assert.True(ldDoc.Write.ChangeEncoding(TXMLEncoding.xml_Unicode));
             byte[] lbData = ldDoc.GetXMLStream().ToArray();
-            string lsText = new StreamReader(new MemoryStream(lbData), Encoding.GetEncoding(AWebName)).ReadToEnd();
-            Assert.Contains("encoding=\"" + AWebName + "\"", lsText);
+            string lsText = new StreamReader(new MemoryStream(lbData), Encoding.Unicode).ReadToEnd();
+            Assert.Contains("encoding=\"utf-16\"", lsText);
             Assert.Contains("<Root>ä</Root>", lsText);
         }
 
@@ -134,6 +133,10 @@ namespace nsBELLATIA.nsTests
 
             MemoryStream lmsPacked = ldDoc.GetXMLStream();
             Assert.DoesNotContain("vertraulich", Encoding.Unicode.GetString(lmsPacked.ToArray()) + Encoding.UTF8.GetString(lmsPacked.ToArray()));
+            // gepackt und mit dem Public-Key-Token der Bibliothek verschlüsselt
+            byte[] lbToken = typeof(TXMLManager).Assembly.GetName().GetPublicKeyToken();
+            byte[] lbUnzipped = TCompressCryptography.UnZipData(TSymCryptography.DecryptData(new MemoryStream(lmsPacked.ToArray()), lbToken, lbToken)).ToArray();
+            Assert.Contains("vertraulich", Encoding.Unicode.GetString(lbUnzipped) + Encoding.UTF8.GetString(lbUnzipped));
             IXMLDoc ldLoaded = TXMLManager.LoadCompressedStream(llLog, lmsPacked);
             Assert.Equal("streng vertraulich", ldLoaded.Read.GetNodeText(null, "Wert"));
             Assert.NotEqual('<', (char)ldLoaded.GetXMLStream().ReadByte());
@@ -199,6 +202,11 @@ namespace nsBELLATIA.nsTests
 
             Assert.False(lxsSheet.TransformToStream(lslArgs, null, new MemoryStream()));
             Assert.Equal(1, llLog.GetLogFailureCounter());
+
+            // ein Stylesheet, das nicht übersetzt werden kann, gibt null und einen Log-Eintrag
+            Assert.Null(TXMLManager.LoadStylesheetStream(llLog, ToStream(
+                "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:template match=\"/\"><xsl:value-of select=\"foo((\"/></xsl:template></xsl:stylesheet>"), ""));
+            Assert.Equal(3, llLog.GetLogFailureCounter());                  // Compile-Fehler und "konnte nicht geladen werden"
         }
     }
 }

@@ -3,7 +3,6 @@ namespace nsXMLLogServer.nsLogServer {
     using System.Collections;
     using System.Diagnostics;
     using System.IO;
-    using System.Linq;
     using System.Runtime.InteropServices;
     using System.Security;
     using System.Security.Permissions;
@@ -151,6 +150,19 @@ namespace nsXMLLogServer.nsLogServer {
             return m_oXMLDoc;
         }
 
+        ///<summary>
+        /// Liefert den Pfad der Log-Datei; bei UpdateToNewFile wird für ein altes Log
+        /// eine neue Datei mit inkrementiertem Suffix erzeugt
+        ///</summary>
+        private string GetLogFileNamePath() {
+            string m_sFileNamePath = this._sFileNamePath;
+            for (int m_iSuffix = 1; _lcLogConfig.UpdateToNewFile && File.Exists(m_sFileNamePath); m_iSuffix++) {
+                m_sFileNamePath = Path.Combine(Path.GetDirectoryName(this._sFileNamePath),
+                    Path.GetFileNameWithoutExtension(this._sFileNamePath) + "_" + m_iSuffix + Path.GetExtension(this._sFileNamePath));
+            }
+            return m_sFileNamePath;
+        }
+
         private IXMLNode GetXmlDocElement(IXMLDoc AXMLDoc) {
             IXMLNode m_oDocElement = AXMLDoc.Read.GetNode(null, "");
             //GetNode
@@ -165,7 +177,7 @@ namespace nsXMLLogServer.nsLogServer {
 
         private int UpdateTxtFile(TLogEntry[] ALogEntrys) {
             int m_lnCounter = 0;
-            StreamWriter m_StreamWriter = GetStreamWriterAndEnsureDirectory(new FileInfo(this._sFileNamePath), !_lcLogConfig.UpdateToNewFile, true);
+            StreamWriter m_StreamWriter = GetStreamWriterAndEnsureDirectory(new FileInfo(GetLogFileNamePath()), !_lcLogConfig.UpdateToNewFile, true);
             if (m_StreamWriter == null) {
                 TLogEntry m_oLogEntry = InternCreateLogEntry("Es ist ein Fehler " +
                     "beim Update des Text-Files aufgetreten(0x03)", null, TLogTypes.lt_Error);
@@ -232,8 +244,9 @@ namespace nsXMLLogServer.nsLogServer {
             }
             DeleteToOldEntriesInXmlDoc(m_oXMLDoc, m_oDocElement);
             DeleteToManyEntriesInXmlDoc(m_oXMLDoc, m_oDocElement);
-            EnsureDirectory(new FileInfo(this._sFileNamePath).Directory, true);
-            if (m_oXMLDoc.Save(this._sFileNamePath) == false) {
+            string m_sFileNamePath = GetLogFileNamePath();
+            EnsureDirectory(new FileInfo(m_sFileNamePath).Directory, true);
+            if (m_oXMLDoc.Save(m_sFileNamePath) == false) {
                 TLogEntry m_oLogEntry = InternCreateLogEntry("Es ist ein Fehler " +
                     "beim Update des XML-Files aufgetreten es konnte nicht gespeichert werden", null, TLogTypes.lt_Error);
                 InternAddLogAllWithoutAutoSave(m_oLogEntry);
@@ -288,7 +301,11 @@ namespace nsXMLLogServer.nsLogServer {
                 DateTime dtMsgDate;
                 DateTime dtCurrentDate = System.DateTime.Now;
                 TimeSpan tsDifference;
-                foreach (IXMLNode m_oIXMLNode in m_oXMLNodeListEintrag.Cast<IXMLNode>().ToList()) {
+                ArrayList m_lalNodes = new ArrayList();
+                foreach (IXMLNode m_oIXMLNode in m_oXMLNodeListEintrag) {
+                    m_lalNodes.Add(m_oIXMLNode);
+                }
+                foreach (IXMLNode m_oIXMLNode in m_lalNodes) {
                     if (GetEntryDateAndTimeFromEntryNode(AXMLDoc.Read, m_oIXMLNode, out m_sMsgDate, out m_sMsgTime) == false) {
                         m_blCurrentNodeError = true;
                         continue;
@@ -499,12 +516,6 @@ namespace nsXMLLogServer.nsLogServer {
                 this._lcLogConfig = ALogConfig;
             }
 
-            #region call Init from actions
-            TLogEntry[] m_oActionCtorErrors = this._alActionLayer.Init(this._lcLogConfig);
-            if (m_oActionCtorErrors != null)
-                InternAddLogAndSetFailureWithDump(m_oActionCtorErrors);
-            #endregion
-
             if (ALogConfig == null) {
                 //Einstellungen laden, wenn beim Konstruktoraufruf nichts
                 //übergeben wurde.
@@ -512,6 +523,12 @@ namespace nsXMLLogServer.nsLogServer {
                 if (m_oConfigEntrys != null)
                     InternAddLogAndSetFailureWithDump(m_oConfigEntrys);
             }
+
+            #region call Init from actions
+            TLogEntry[] m_oActionCtorErrors = this._alActionLayer.Init(this._lcLogConfig);
+            if (m_oActionCtorErrors != null)
+                InternAddLogAndSetFailureWithDump(m_oActionCtorErrors);
+            #endregion
         }
         #endregion
 

@@ -65,7 +65,7 @@ namespace nsXMLLayer
         {
             _LogCall.AddLog(new TLogEntry_Internal("Xml-Fehler [{1}] beim laden des Stylesheet-File [{0}] aufgetretten", TLogTypes.Error, AFileName, EXml.Message));
         }
-        catch(XsltCompileException EXslt)
+        catch(XsltException EXslt)
         {
             _LogCall.AddLog(new TLogEntry_Internal("Xslt-Compile-Fehler [{1}] beim laden des Stylesheet-File [{0}] aufgetretten", TLogTypes.Error, AFileName, EXslt.Message));
         }
@@ -106,7 +106,7 @@ namespace nsXMLLayer
         {
             _LogCall.AddLog(new TLogEntry_Internal("Xml-Fehler [{0}] beim laden eines Stylesheet-Streams aufgetretten", TLogTypes.Error, EXml.Message));
         }
-        catch(XsltCompileException EXslt)
+        catch(XsltException EXslt)
         {
             _LogCall.AddLog(new TLogEntry_Internal("Xslt-Compile-Fehler [{0}] beim laden eines Stylesheet-Streams aufgetretten", TLogTypes.Error, EXslt.Message));
         }
@@ -147,7 +147,7 @@ namespace nsXMLLayer
         {
             _LogCall.AddLog(new TLogEntry_Internal("Xml-Fehler [{0}] beim laden eines Stylesheet-Streams aufgetretten", TLogTypes.Error, EXml.Message));
         }
-        catch(XsltCompileException EXslt)
+        catch(XsltException EXslt)
         {
             _LogCall.AddLog(new TLogEntry_Internal("Xslt-Compile-Fehler [{0}] beim laden eines Stylesheet-Streams aufgetretten", TLogTypes.Error, EXslt.Message));
         }
