@@ -85,6 +85,7 @@ namespace nsBELLATIA.nsTests
             Click(lfMain, "bWeiter_Click");
             Form lfPage = (Form)TStartup.htForms["frm_3_2_1"];
             Assert.True(lfPage.Visible);
+            Assert.True(((Label)lfPage.GetType().GetField("label1", cPRIVATE).GetValue(lfPage)).Visible);   // Titel neben dem Produktbild
             string lsMessages = Click(lfPage, "bWeiter_Click_1");
             SetText(lfPage, "tbLieferNr", "12-34");
             lsMessages += "|" + Click(lfPage, "bWeiter_Click_1");
@@ -103,7 +104,8 @@ namespace nsBELLATIA.nsTests
             Form lfPage = (Form)TStartup.htForms["frm_3_2_2"];
             string lsMessages = Click(lfPage, "bWeiter_Click");
             string lsResponse = Path.Combine(AIDir, "antwort.xsfreigabe");
-            File.WriteAllText(lsResponse, "<Antwort/>");
+            // wohlgeformt: Trennzeile, Base64-Signatur, Base64-Daten, Trennzeile
+            File.WriteAllText(lsResponse, "========================================\nQUJD\nREVG\n========================================\n");
             SetText(lfPage, "tbDatei", lsResponse);
             lsMessages += "|" + Click(lfPage, "bWeiter_Click");
             TLicenseInfo lliInfo = new TLicenseInfo(TStartup.GetStoreType(), Path.GetFileName(AIDir));
@@ -133,6 +135,7 @@ namespace nsBELLATIA.nsTests
             Assert.Equal("", lsShown[1]);
             Assert.True(lsShown[2] == "BELLATIA", string.Join("|", lsShown));
             Assert.StartsWith("Die Freigabeantwort-Datei konnte nicht eingelesen werden.", lsShown[3]);
+            Assert.True(lsShown[3].Contains("RESPONSE_VERIFY_KEY"), lsShown[3]);
         }
 
         [Theory]
@@ -144,19 +147,25 @@ namespace nsBELLATIA.nsTests
             string lsActivation = Path.Combine(lsBase, "Activation.exe");
             ProcessStartInfo lpsiInfo = new ProcessStartInfo("mono", "\"" + (AIThroughVistaAdmin ? Path.Combine(lsBase, "VistaAdmin.exe") + "\" Activation.exe" : lsActivation + "\""));
             lpsiInfo.UseShellExecute = false;
-            Process.Start(lpsiInfo).WaitForExit(AIThroughVistaAdmin ? 30000 : 5000);
-            // the wizard keeps running with its main form open
-            int liPid = 0;
-            for (int i = 0; i < 100 && liPid == 0; i++)
+            string lsMarker = "BELLATIA_P2_RUN=" + Guid.NewGuid().ToString("N");
+            lpsiInfo.EnvironmentVariables["BELLATIA_P2_RUN"] = lsMarker.Substring(lsMarker.IndexOf('=') + 1);
+            Process lpWizard = Process.Start(lpsiInfo);
+            if (AIThroughVistaAdmin)
             {
-                Thread.Sleep(100);
-                liPid = Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit))
-                    .Select(int.Parse).FirstOrDefault(p => { try { return File.ReadAllText("/proc/" + p + "/cmdline").Contains(lsActivation) || File.ReadAllText("/proc/" + p + "/cmdline").Contains("Activation.exe\0") && AIThroughVistaAdmin; } catch { return false; } });
+                Assert.True(lpWizard.WaitForExit(30000));
+                // the child of the VistaAdmin process started here: it inherits this run's marker
+                int liPid = 0;
+                for (int i = 0; i < 100 && liPid == 0; i++)
+                {
+                    Thread.Sleep(100);
+                    liPid = Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit)).Select(int.Parse)
+                        .FirstOrDefault(p => { try { return p != lpWizard.Id && File.ReadAllText("/proc/" + p + "/environ").Split('\0').Contains(lsMarker); } catch { return false; } });
+                }
+                Assert.NotEqual(0, liPid);
+                lpWizard = Process.GetProcessById(liPid);
             }
-            Assert.NotEqual(0, liPid);
-            Thread.Sleep(3000);
-            Process lpWizard = Process.GetProcessById(liPid);
-            Assert.False(lpWizard.HasExited);
+            // the wizard keeps running with its main form open
+            Assert.False(lpWizard.WaitForExit(5000));
             lpWizard.Kill();
         }
     }

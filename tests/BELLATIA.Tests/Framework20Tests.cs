@@ -302,8 +302,8 @@ namespace nsBELLATIA.nsTests
         public void F8_ResourceHandsOutOneUserAtATimeAndConnectsOnce()
         {
             TTestResource lrResource = new TTestResource();
-            lrResource.RessourceConnection = new TResourceConnection("Server = eins; Port=2");
-            Assert.True(lrResource.RessourceConnection == new TResourceConnection(new Dictionary<string, string> { { "Port", "2" }, { "Server", "eins" } }));
+            lrResource.RessourceConnection = new TResourceConnection("Server = eins; Port=2; Pwd=ab=c");
+            Assert.True(lrResource.RessourceConnection == new TResourceConnection(new Dictionary<string, string> { { "Port", "2" }, { "Server", "eins" }, { "Pwd", "ab=c" } }));
             Assert.Equal("eins", lrResource.RessourceConnection.GetValue("Server"));
 
             TTestUser luUser = (TTestUser)lrResource.Acquire();

@@ -410,6 +410,7 @@ namespace BELLATIA.Tests
             TLicenseClientException ex = Assert.Throws<TLicenseClientException>(() => lcClient.LockLicense(lLicense));
             Assert.Equal(TLicenseClientRES.Exception_LicenseNotLocked, ex.InnerException.Message);
             lcClient.Close();
+            Assert.True(lsServer.IsOpen);                                    // the application opened it, so it stays open
         }
 
         #endregion

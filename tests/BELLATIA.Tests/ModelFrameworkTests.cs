@@ -265,10 +265,11 @@ namespace nsBELLATIA.nsTests
             reference.RestoreReference();
             Assert.Equal(8, reference.CurrentValue);
 
-            TRefGeneric<int> other = new TRefGeneric<int>(new TValueDescription("Other", null, null), 0, 5, 4);
+            TRefGeneric<int> other = new TRefGeneric<int>(new TValueDescription("Other", null, "mm"), 0, 5, 4);
             reference.Ref = other;
             Assert.Equal(4, reference.CurrentValue);
             Assert.Equal(5, reference.MaxValue);
+            Assert.Equal("4 mm", reference.ToString());                     // die Einheit des referenzierten Werts
         }
 
         #endregion

@@ -47,6 +47,13 @@ namespace nsBELLATIA.nsTests
             Assert.True(point.IsEqualTo(new TPoint3D(1, 0.01, 0), 0.1));
             Assert.Equal(new TPoint3D(1, 0, 0), point);
             Assert.True(TPoint3D.Zero.Equals(new TPoint3D()));
+            TPoint3D origin = TPoint3D.Zero;
+            origin.X = 10;
+            Assert.Equal(0, TPoint3D.Zero.X);                                  // jeder bekommt einen frischen Ursprung
+            Assert.True(point == new TPoint3D(1, 0.0005, 0));                  // gleich innerhalb 0.001
+            Assert.True(point != new TPoint3D(1, 0.01, 0));
+            Assert.True(point != null);
+            Assert.False(point == null);
             Assert.Equal("1,2,3", new TPoint3D(1, 2, 3).ToString());
 
             Assert.Contains("X", Assert.Throws<ArgumentException>(() => new TPoint3D(double.NaN, 0, 0)).Message);

@@ -21,7 +21,11 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D {
 		/// <summary>
 		/// Der Ursprung des Koordinatensystems.
 		/// </summary>
-		public static readonly TPoint3D Zero = new TPoint3D();
+		public static TPoint3D Zero {
+			get {
+				return new TPoint3D();
+			}
+		}
 
 		public TPoint3D() { }
 
@@ -121,6 +125,30 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D {
 			}
 
 			return true;
+		}
+
+		/// <summary>
+		/// Operator zum vergleichen von Punkten.
+		/// </summary>
+		/// <param name="AIPoint3D1">Erster Objekt des Vergleichs</param>
+		/// <param name="AIPoint3D2">Zweites Objekt des Vergleichs</param>
+		/// <returns>Liegt ein Objekt innerhalb der Ober- und Untergrenze des anderen Objektes?</returns>
+		public static bool operator ==(TPoint3D AIPoint3D1, TPoint3D AIPoint3D2) {
+			if (ReferenceEquals(AIPoint3D1, null) || ReferenceEquals(AIPoint3D2, null)) {
+				return ReferenceEquals(AIPoint3D1, AIPoint3D2);
+			}
+
+			return (AIPoint3D1.IsEqualTo(AIPoint3D2, 0.001));
+		}
+
+		/// <summary>
+		/// Operator zum vergleichen von Punkten.
+		/// </summary>
+		/// <param name="AIPoint3D1">Erster Objekt des Vergleichs</param>
+		/// <param name="AIPoint3D2">Zweites Objekt des Vergleichs</param>
+		/// <returns>Liegt ein Objekt innerhalb der Ober- und Untergrenze des anderen Objektes?</returns>
+		public static bool operator !=(TPoint3D AIPoint3D1, TPoint3D AIPoint3D2) {
+			return !(AIPoint3D1 == AIPoint3D2);
 		}
 
 		/// <summary>

@@ -15,6 +15,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
         private Dictionary<Guid, TLicenseLease> _dLockedLicenses;
         private ILogger _logger;
         private TLicenseClientHeartbeatWI _wiHeartbeat;
+        private bool _bServerOpened;
 
         /// <summary>
         /// Determines if this instance is unopened.
@@ -140,7 +141,8 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
             lock (_oLock_This)
             {
                 // If this client is opening the server, be kind and close it.
-                if (!_licenseServer.IsOpen)
+                _bServerOpened = !_licenseServer.IsOpen;
+                if (_bServerOpened)
                 {
                     _licenseServer.Open();
                 }
@@ -175,7 +177,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
                     finally
                     {
                         _dLockedLicenses = null;
-                        _licenseServer.Close();
+                        if (_bServerOpened)
+                        {
+                            _licenseServer.Close();
+                        }
                     }
                 }
             }

@@ -81,10 +81,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
                 this.Height = AIConfiguration.DefaultWindowHeight;
             }
 
+            _dataExchangeTable = new Hashtable();
+
             SetButtonCommands();
             InitFirstStep();
-
-            _dataExchangeTable = new Hashtable();
         }
 
         #region Set Commands

@@ -45,7 +45,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsPooling
             foreach (string lsKeyPair in lsKeyPairs)
             {
                 lsKeyValue = lsKeyPair.Trim();
-                string[] lsKeyValueList = lsKeyValue.Split(new string[] { "=" }, StringSplitOptions.None);
+                string[] lsKeyValueList = lsKeyValue.Split(new string[] { "=" }, 2, StringSplitOptions.None);
                 if (lsKeyValueList != null && lsKeyValueList.Length >= 2)
                 {
                     _dssKeyValueList.Add(lsKeyValueList[0].Trim(), lsKeyValueList[1].Trim());

@@ -69,7 +69,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsModelFramework.nsReferenceTypes
 
     public override string ToString()
     {
-      return Convert.ToString(this.CurrentValue) + " " + _desc.Einheit;
+      return Convert.ToString(this.CurrentValue) + " " + Description.Einheit;
     }
 
     public virtual object CurrentValue
