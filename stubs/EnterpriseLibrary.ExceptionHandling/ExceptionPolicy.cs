@@ -30,7 +30,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.ExceptionHandling
 
     public static class ExceptionPolicy
     {
-        public const string SectionName = "exceptionHandling";
+        private const string SectionName = "exceptionHandling";
 
         /// <summary>Runs the handlers of the named policy; true if the caller should rethrow.</summary>
         public static bool HandleException(Exception exceptionToHandle, string policyName)

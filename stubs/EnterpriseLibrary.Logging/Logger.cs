@@ -22,7 +22,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging
 {
     public static class Logger
     {
-        public const string SectionName = "loggingConfiguration";
+        private const string SectionName = "loggingConfiguration";
 
         private static readonly object _lock = new object();
 

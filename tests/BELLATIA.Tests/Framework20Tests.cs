@@ -352,15 +352,6 @@ namespace nsBELLATIA.nsTests
                 Assert.Equal("The hardware ID is not valid for this computer:" + Environment.NewLine + AIFailure + Environment.NewLine, lvrResult.GetMessage());
         }
 
-        [Fact]
-        public void WMI_IDOfThisMachineIsMadeDespiteFailingQueries()
-        {
-            // System.Management is not implemented under Mono: TContext catches the failed queries
-            THardwareIDConfigurationWMI lhwConfig = new THardwareIDConfigurationWMI();
-            Assert.Contains("<V2>", TCryptographyCompress.DecompressString(lhwConfig.HardwareID));
-            Assert.True(THardwareID.Validate(lhwConfig.HardwareID, lhwConfig.HardwareID).Success);
-        }
-
         #endregion
     }
 

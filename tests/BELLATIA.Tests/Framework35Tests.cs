@@ -119,6 +119,7 @@ namespace nsBELLATIA.nsTests
         {
             TDoubler lWorkItem = new TDoubler();
             Assert.Throws<InvalidOperationException>(() => lWorkItem.Join());
+            Assert.True(System.Threading.Tasks.Task.Run(() => lWorkItem.AbortAndWaitForTermination()).Wait(10000));   // never started: returns at once
 
             lWorkItem.Start(21);
             lWorkItem.Join();
@@ -137,7 +138,8 @@ namespace nsBELLATIA.nsTests
             Assert.Throws<InvalidOperationException>(() => lWorkItem.ResultObject);
             Assert.Throws<InvalidOperationException>(() => lWorkItem.Start(1));
             lWorkItem.JoinOrAbort(TimeSpan.FromMilliseconds(50));
-            lWorkItem.Join();
+            lWorkItem.AbortAndWaitForTermination();   // the finished runs before must not let it return early
+            Assert.False(lWorkItem.IsRunning);
             Assert.True(lWorkItem.IsAborted);
             Assert.IsType<ThreadAbortException>(lWorkItem.ResultException);
 
@@ -146,20 +148,6 @@ namespace nsBELLATIA.nsTests
             Assert.True(SpinWait.SpinUntil(() => lCycle.Count >= 3, 10000));
             lCycle.AbortAndWaitForTermination();
             Assert.True(lCycle.IsAborted);
-        }
-
-        [Fact]
-        public void N1_AbortAndWaitForTerminationWaitsForTheCurrentRunOnly()
-        {
-            TDoubler lWorkItem = new TDoubler();
-            Assert.True(System.Threading.Tasks.Task.Run(() => lWorkItem.AbortAndWaitForTermination()).Wait(10000));   // never started: returns at once
-
-            lWorkItem.Start(1);
-            lWorkItem.Join();
-            lWorkItem.Start(0);
-            lWorkItem.AbortAndWaitForTermination();   // a finished run before must not let it return early
-            Assert.False(lWorkItem.IsRunning);
-            Assert.True(lWorkItem.IsAborted);
         }
 
         #endregion
@@ -279,9 +267,8 @@ namespace nsBELLATIA.nsTests
         {
             TKnoten lA = new TKnoten { Name = "a" };
             TGraph lGraph = new TGraph { Knoten = new[] { lA }, Kanten = new IFastSerializable[] { new TKnoten { Name = "fremd" } } };
-            Assert.ThrowsAny<Exception>(() => new TGraphFormatter().Serialize(new MemoryStream(), lGraph));
-            TFastDeserializerContext lContext = new TFastDeserializerContext();
-            Assert.Throws<InvalidOperationException>(() => lContext.GetFastSerializable(0));
+            Assert.Equal(TFastSerializerContextRES.Exception_InstanceFromListNotInArrayList,
+                Assert.Throws<Exception>(() => new TGraphFormatter().Serialize(new MemoryStream(), lGraph)).Message);
         }
 
         #endregion

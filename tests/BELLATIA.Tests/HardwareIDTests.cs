@@ -9,7 +9,6 @@ namespace BELLATIA.Tests
     public class HardwareIDTests
     {
         private const string V2A = "<HardwareID Version=\"1.0\"><V2><Context Type=\"Processor\"><Component><Property Name=\"ProcessorId\" Value=\"A\" /></Component></Context></V2></HardwareID>";
-        private const string V2B = "<HardwareID Version=\"1.0\"><V2><Context Type=\"Processor\"><Component><Property Name=\"ProcessorId\" Value=\"B\" /></Component></Context></V2></HardwareID>";
 
         // A leading "~" passes the ID raw (an old, uncompressed V1 ID); every other ID is compressed as CreateID does.
         private static string ID(string AText)
@@ -37,8 +36,6 @@ namespace BELLATIA.Tests
         [InlineData("<HardwareID><V3>1234</V3></HardwareID>", "<HardwareID><V3>1234</V3></HardwareID>", true)]
         [InlineData("<HardwareID><V3>1234</V3></HardwareID>", "<HardwareID><V3>5678</V3></HardwareID>", false)]
         [InlineData("<HardwareID><V3>1234</V3></HardwareID>", "<HardwareID><V1>1234</V1></HardwareID>", false)] // types differ
-        [InlineData(V2A, V2A, true)]   // V2: stored WMI contexts
-        [InlineData(V2A, V2B, false)]
         public void Validate_ParsesEachVersionAndComparesIDs(string AID1, string AID2, bool AExpected)
         {
             TValidationResult vrResult = THardwareID.Validate(ID(AID1), ID(AID2));

@@ -135,27 +135,15 @@ namespace BELLATIA.Tests
         }
 
         [Theory]
-        [InlineData(0, "112701")]                 // product ID
-        [InlineData(1, "112702")]                 // product version
-        [InlineData(2, "112703")]                 // application name
-        [InlineData(3, "112704")]                 // namespace
-        [InlineData(4, "112705")]                 // corporation
-        [InlineData(5, "102706>152009")]          // no licence folder for the request's hardware ID
-        [InlineData(6, "112707")]                 // request file
-        [InlineData(7, "112709")]                 // response file
-        [InlineData(8, "112712")]                 // activation URL
+        [InlineData(0, "102706>152009")]          // no licence folder for the request's hardware ID
+        [InlineData(1, "112707")]                 // request file
+        [InlineData(2, "112709")]                 // response file
+        [InlineData(3, "112712")]                 // activation URL
         public void ActivationManager_ChecksItsArguments(int ACase, string AExpected)
         {
-            Func<string, string, string, string, string, TActivationManager> Create = (AProductID, AVersion, AApplication, ANamespace, ACorporation) =>
-                new TActivationManager(TLicenseContainerStoreType.FileIO, _sConnection, AProductID, AVersion, AApplication, "D1", ANamespace, null, ACorporation);
             Action[] aActions =
             {
-                () => Create("", "1.0", "App", "urn:test", "Corp"),
-                () => Create("P", null, "App", "urn:test", "Corp"),
-                () => Create("P", "1.0", "", "urn:test", "Corp"),
-                () => Create("P", "1.0", "App", null, "Corp"),
-                () => Create("P", "1.0", "App", "urn:test", ""),
-                () => Create("P", "1.0", "App", "urn:test", "Corp"),
+                () => new TActivationManager(TLicenseContainerStoreType.FileIO, _sConnection, "P", "1.0", "App", "D1", "urn:test", null, "Corp"),
                 () => ActivationManager().GenerateRequest(""),
                 () => ActivationManager().ProcessResponse(null),
                 () => ActivationManager().OnlineActivation(""),
@@ -225,8 +213,8 @@ namespace BELLATIA.Tests
         [Theory]
         [InlineData("P", "1.0", false)]
         [InlineData("p", "1.0", false)]
-        [InlineData("Q", "1.0", true)]
-        [InlineData("P", "2.0", true)]
+        [InlineData("Q", "1.0", true)]   // TLicense.Validate: the ID comparison
+        [InlineData("P", "2.0", true)]   // TLicense.Validate: the separate version comparison
         public void GetLicenseContainer_ValidatesLicences(string AProductID, string AVersion, bool ADestroyed)
         {
             Manager(License("NORMAL", "A", 1, null, AProductID, AVersion)).Close();

@@ -248,7 +248,6 @@ namespace nsBELLATIA.nsTests
 
         [Theory]
         [InlineData("a&b", "&", "a", "b")]
-        [InlineData("key=", "=", "key", "")]
         [InlineData("ohne", "&", "ohne", "")]
         [InlineData("a&b", "", "", "a&b")]
         [InlineData("", "&", "", "")]

@@ -54,11 +54,25 @@ namespace nsBELLATIA.nsTests
         [Fact]
         public void F3_ProcessInfoIdleCheck()
         {
+            // Mono gives the processor time of this process only: it is idle, then busy with one spinning thread
+            double ldHalfACore = 0.5 / Environment.ProcessorCount;   // share of all processors
             TProcessInfo lpiInfo = new TProcessInfo(Process.GetCurrentProcess());
-            Assert.True(lpiInfo.CheckIfProcessInIdleState(1000));
-            DateTime ldtStart = DateTime.Now;
-            lpiInfo.DynamicSleep(0, 1000, 5);
-            Assert.True((DateTime.Now - ldtStart).TotalSeconds < 5);
+            Assert.True(lpiInfo.CheckIfProcessInIdleState(ldHalfACore));
+            int liStop = 0;
+            System.Threading.Thread ltBusy = new System.Threading.Thread(() => { while (System.Threading.Volatile.Read(ref liStop) == 0) { } });
+            ltBusy.Start();
+            try
+            {
+                Assert.False(lpiInfo.CheckIfProcessInIdleState(ldHalfACore));
+                DateTime ldtStart = DateTime.Now;
+                lpiInfo.DynamicSleep(0, ldHalfACore, 1);                   // waits while busy until the timeout
+                Assert.True((DateTime.Now - ldtStart).TotalSeconds >= 1);
+            }
+            finally
+            {
+                System.Threading.Volatile.Write(ref liStop, 1);
+                ltBusy.Join();
+            }
             Assert.Throws<ArgumentNullException>(() => new TProcessInfo(null));
         }
     }

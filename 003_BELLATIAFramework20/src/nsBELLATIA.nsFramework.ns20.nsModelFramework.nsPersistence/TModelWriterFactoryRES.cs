@@ -41,7 +41,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsModelFramework.nsPersistence {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Reader for the given model could not be created. Model has no attribute defining an caster..
+        ///   Looks up a localized string similar to Writer for the extension {0} could not be created..
         /// </summary>
         internal static string Exception_CreateReader {
             get {

@@ -211,7 +211,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsThreading
 		public void AbortAndWaitForTermination()
 		{
 			Abort();
-			if (_thread != null) _thread.Join();
+			if (_thread != null)
+			{
+				_thread.Join();
+			}
 		}
 
 		public void Join()
