@@ -147,8 +147,8 @@ namespace nsBELLATIA.nsTests
             string lsActivation = Path.Combine(lsBase, "Activation.exe");
             ProcessStartInfo lpsiInfo = new ProcessStartInfo("mono", "\"" + (AIThroughVistaAdmin ? Path.Combine(lsBase, "VistaAdmin.exe") + "\" Activation.exe" : lsActivation + "\""));
             lpsiInfo.UseShellExecute = false;
-            string lsMarker = "BELLATIA_P2_RUN=" + Guid.NewGuid().ToString("N");
-            lpsiInfo.EnvironmentVariables["BELLATIA_P2_RUN"] = lsMarker.Substring(lsMarker.IndexOf('=') + 1);
+            string lsRun = Guid.NewGuid().ToString("N");
+            lpsiInfo.EnvironmentVariables["BELLATIA_P2_RUN"] = lsRun;
             Process lpWizard = Process.Start(lpsiInfo);
             if (AIThroughVistaAdmin)
             {
@@ -159,7 +159,7 @@ namespace nsBELLATIA.nsTests
                 {
                     Thread.Sleep(100);
                     liPid = Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit)).Select(int.Parse)
-                        .FirstOrDefault(p => { try { return p != lpWizard.Id && File.ReadAllText("/proc/" + p + "/environ").Split('\0').Contains(lsMarker); } catch { return false; } });
+                        .FirstOrDefault(p => { try { return p != lpWizard.Id && File.ReadAllText("/proc/" + p + "/environ").Split('\0').Contains("BELLATIA_P2_RUN=" + lsRun); } catch { return false; } });
                 }
                 Assert.NotEqual(0, liPid);
                 lpWizard = Process.GetProcessById(liPid);
