@@ -90,7 +90,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D {
 		/// </summary>
 		public override bool Equals(object obj) {
 			if (obj == null) {
-				throw new ArgumentNullException("obj");
+				return false;
 			}
 
 			return this.Equals(obj as TPoint3D);

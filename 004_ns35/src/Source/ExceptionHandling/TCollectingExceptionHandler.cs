@@ -13,6 +13,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsELExtension
         #region static(Errorlist)
 
         private static List<String> _errorList = new List<String>();
+        private static readonly object _errorListLock = new object();
 
         //benötigt von outside the world um an die errorliste des collectingsexceptionhandler heran zu kommen:
         public static List<String> GetErrorList()
@@ -37,7 +38,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsELExtension
                 throw new ArgumentNullException("AIException");
             }
 
-            _errorList.Add(AIException.Message);
+            lock (_errorListLock)
+            {
+                _errorList.Add(AIException.Message);
+            }
 
             return AIException;
         }

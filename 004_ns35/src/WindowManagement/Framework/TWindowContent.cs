@@ -65,6 +65,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase
                 if (lType.IsAssignableFrom(lMessageType))
                 {
                     DispatchMessage(AIMessage);
+                    break;
                 }
             }
         }

@@ -21,6 +21,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
     #region Private methods
     private void UpdateBoundingBox()
     {
+      _bbBoundingBox = TBoundingBox3D.Empty;
       foreach (TPartialModel3D lPartialModel in _lPartialModels)
       {
         AddPartialModelToBoundingBox(lPartialModel);

@@ -11,25 +11,29 @@ namespace nsBELLATIA.nsFramework.ns35.nsLogging
   {
     #region Private fields
     private static ILogger _loggerInstance;
+    private static readonly object _loggerLock = new object();
     #endregion
 
     #region Private methods
     private static ILogger GetLoggerInstance()
     {
-      //Wurde die Instance schon mal erstellt?
-      if (_loggerInstance == null)
+      lock (_loggerLock)
       {
-        //noch nicht
-        try
-        { 
-          _loggerInstance = new TEnterpriseLogger(); 
-        }
-        catch (Exception e)
-        { 
-          //Wenn kein Enterprise Lib Initialize File vorhanden ist, oder aus sunst einem Grund eine Exception geworfen wird,
-          //wird beim Erkennen derselben der Trace Logger instanziiert.
-          _loggerInstance = new TTraceLogger();
-          _loggerInstance.Write(String.Format(TLoggerRES.Exception_EnterpriseLoggerInitFailed, e), TraceEventType.Error);
+        //Wurde die Instance schon mal erstellt?
+        if (_loggerInstance == null)
+        {
+          //noch nicht
+          try
+          { 
+            _loggerInstance = new TEnterpriseLogger(); 
+          }
+          catch (Exception e)
+          { 
+            //Wenn kein Enterprise Lib Initialize File vorhanden ist, oder aus sunst einem Grund eine Exception geworfen wird,
+            //wird beim Erkennen derselben der Trace Logger instanziiert.
+            _loggerInstance = new TTraceLogger();
+            _loggerInstance.Write(String.Format(TLoggerRES.Exception_EnterpriseLoggerInitFailed, e), TraceEventType.Error);
+          }
         }
       }
 

@@ -52,6 +52,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsPdfPageExtraction
 					//Maximum page extraction time is time expired
 					throw new Exception(TPdfPageExtractorWIRES.Exception_TimeoutAbort);
 				}
+				if (tWorkItem.ResultException != null)
+				{
+					throw tWorkItem.ResultException;
+				}
 				return tWorkItem.ResultObject;
 			}
 			catch (Exception e)
@@ -183,9 +187,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsPdfPageExtraction
 					}
 					//Create the temporary bitmap file
 					String sTempFile = Path.GetTempFileName();
-					tQuickPDF.RenderPageToFile(97, iStartPageIndex, 5, sTempFile);
 					try
 					{
+						tQuickPDF.RenderPageToFile(97, iStartPageIndex, 5, sTempFile);
 						if (Application.Current != null)
 						{
 							Application.Current.Dispatcher.Invoke(new Action(() => { LoadResultBitmap(sTempFile); }), DispatcherPriority.Background);

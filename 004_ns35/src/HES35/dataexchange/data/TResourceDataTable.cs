@@ -384,7 +384,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsResourceHandling {
 
         public override int GetHashCode() 
         { 
-            return base.GetHashCode(); 
+            return Columns.Count ^ (Rows.Count << 8); 
         }
 
         #endregion

@@ -148,6 +148,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase
                 if (tAccepted.IsAssignableFrom(tMessage))
                 {
                     DispatchMessage(AIMessage);
+                    break;
                 }
             }
         }

@@ -445,8 +445,12 @@ namespace nsBELLATIA.nsFramework.ns35.nsResourceHandling
                 ProcessStartInfo lStartInfo = new ProcessStartInfo(_exportSetting.PathToSN);
                 lStartInfo.Arguments = string.Format(TResourceHandlerNetRES.Value_SNArguments, AITargetAssemblyPath, _exportSetting.SignKeyFile);
                 lStartInfo.WorkingDirectory = Path.GetDirectoryName(AITargetAssemblyPath);
-                Process lResult = Process.Start(lStartInfo);
-                lResult.WaitForExit();
+                using (Process lResult = Process.Start(lStartInfo))
+                {
+                    lResult.WaitForExit();
+                    if (lResult.ExitCode != 0)
+                        throw new Exception(string.Format(TResourceHandlerNetRES.Exception_SNFailed, lResult.ExitCode, AITargetAssemblyPath));
+                }
             }
             catch (Exception eError)
             {

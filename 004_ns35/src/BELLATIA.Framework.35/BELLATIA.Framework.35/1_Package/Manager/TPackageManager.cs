@@ -89,7 +89,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsPackage
                     lSource = new BinaryReader(pkgPart.GetStream());
                     try
                     {
-                        byte[] bytes = lSource.ReadBytes((int)(pkgPart.GetStream().Length));
+                        byte[] bytes = lSource.ReadBytes((int)(lSource.BaseStream.Length));
                         try
                         {
                             Directory.CreateDirectory(Path.GetDirectoryName(AIPackageExtractPath + pkgPart.Uri));

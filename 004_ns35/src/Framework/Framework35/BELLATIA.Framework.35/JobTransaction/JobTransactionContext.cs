@@ -40,7 +40,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     {
       if (_transactionContext == null)
       {
-        _transactionContext = new TJobTransactionContext();
+        Interlocked.CompareExchange(ref _transactionContext, new TJobTransactionContext(), null);
       }
       return _transactionContext;
     }

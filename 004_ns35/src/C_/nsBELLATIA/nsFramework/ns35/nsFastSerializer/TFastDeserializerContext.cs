@@ -126,7 +126,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsFastSerializer
             {
                 DoPostDeserialisationInternal();
 
-                if (_dictPostDeserializerCallbacks.Count > 0)
+                while (_dictPostDeserializerCallbacks.Count > 0)
                 {
                     DoPostDeserialisationInternal();
                 }

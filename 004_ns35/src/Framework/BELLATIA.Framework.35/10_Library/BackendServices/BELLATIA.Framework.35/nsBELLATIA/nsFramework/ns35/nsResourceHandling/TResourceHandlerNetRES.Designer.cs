@@ -129,6 +129,15 @@ namespace nsBELLATIA.nsFramework.ns35.nsResourceHandling {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Sn.exe ended with exit code {0}. The assembly [{1}] was not signed..
+        /// </summary>
+        internal static string Exception_SNFailed {
+            get {
+                return ResourceManager.GetString("Exception_SNFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Sn.exe Not Found. Please verify application path before continue..
         /// </summary>
         internal static string Exception_SNToolNotFound {
