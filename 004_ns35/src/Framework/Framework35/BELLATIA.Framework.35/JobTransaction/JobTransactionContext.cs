@@ -65,11 +65,14 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// <returns>The thread job transaction.</returns>
     private TJobTransaction GetJobTransactionInternal(Thread AIThread)
     {
-      if (!_dictThreadTransactions.ContainsKey(AIThread))
+      lock (_dictThreadTransactions)
       {
-        _dictThreadTransactions.Add(AIThread, new TJobTransaction());
+        if (!_dictThreadTransactions.ContainsKey(AIThread))
+        {
+          _dictThreadTransactions.Add(AIThread, new TJobTransaction());
+        }
+        return _dictThreadTransactions[AIThread];
       }
-      return _dictThreadTransactions[AIThread];
     }
 
     /// <summary>
@@ -79,7 +82,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// <returns>True if the thread has a job transaction.</returns>
     private bool ExitsThreadJobTransaction(Thread AIThread)
     {
-      return _dictThreadTransactions.ContainsKey(AIThread);
+      lock (_dictThreadTransactions)
+      {
+        return _dictThreadTransactions.ContainsKey(AIThread);
+      }
     }
 
     /// <summary>
@@ -88,12 +94,15 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// <param name="AITransaction">The transaction to remove.</param>
     private void RemoveJobTransactionInternal(TJobTransaction AITransaction)
     {
-      if (!_dictThreadTransactions.ContainsKey(AITransaction.ThreadContext))
+      lock (_dictThreadTransactions)
       {
-        return;
-      }
+        if (!_dictThreadTransactions.ContainsKey(AITransaction.ThreadContext))
+        {
+          return;
+        }
 
-      _dictThreadTransactions.Remove(AITransaction.ThreadContext);
+        _dictThreadTransactions.Remove(AITransaction.ThreadContext);
+      }
     }
 
     /// <summary>
@@ -102,7 +111,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// <param name="AITransaction">The transaction to commit.</param>
     private void CommitJobTransactionInternal(TJobTransaction AITransaction)
     {
-      if (!_dictThreadTransactions.ContainsKey(AITransaction.ThreadContext))
+      if (!ExitsThreadJobTransaction(AITransaction.ThreadContext))
       {
         throw new InvalidOperationException(TJobTransactionContextRES.Exception_CommitInvalidTransaction);
       }
