@@ -451,6 +451,20 @@ namespace nsBELLATIA.nsTests
             Assert.Equal("danach", lsLog.Last());
         }
 
+        [Fact]
+        public void N7_JobTransactionsOfSeveralThreadsAtOnce()
+        {
+            TJobTransactionContext lContext = TJobTransactionContext.GetInstance();
+            List<string>[] lLogs = Enumerable.Range(0, 4).Select(i => new List<string>()).ToArray();
+            Thread[] lThreads = lLogs.Select(lsLog => new Thread(() =>
+            {
+                for (int i = 0; i < 100000; i++) lContext.ExecuteJob(new TJob("J", "j", lsLog));
+            }) { IsBackground = true }).ToArray();
+            Array.ForEach(lThreads, lThread => lThread.Start());
+            Assert.All(lThreads, lThread => Assert.True(lThread.Join(TimeSpan.FromMinutes(1))));
+            Assert.All(lLogs, lsLog => Assert.Equal(100000, lsLog.Count));   // each thread ran every one of its jobs
+        }
+
         #endregion
 
         #region N8 error code exceptions
@@ -552,6 +566,7 @@ namespace nsBELLATIA.nsTests
                 {
                     lWriter.AddResource("Gruss", "Hallo {0}");
                     lWriter.AddResource("Ende", "Tschuess");
+                    lWriter.AddResource("Bild", new byte[] { 1, 2, 3 });
                 }
                 CompilerParameters lParameters = new CompilerParameters { OutputAssembly = Path.Combine(lsDir, "Texte.dll") };
                 lParameters.EmbeddedResources.Add(lsResources);
@@ -569,7 +584,7 @@ namespace nsBELLATIA.nsTests
                 lTable.AddRowValueForCulture(cKEY + "Gruss", "Hello {0}", lEnglish);
                 lTable.AddRowValueForCulture(cKEY + "Ende", "Bye {0}", lEnglish);   // more placeholders than the original: not exported
                 Directory.CreateDirectory(Path.Combine(lsDir, "en"));
-                TResourceSettingNetExport lExport = new TResourceSettingNetExport { BaseDirectory = lsDir, SourceFile = "Texte.dll", TargetDirectory = Path.Combine(lsDir, "en"), TargetCulture = lEnglish };
+                TResourceSettingNetExport lExport = new TResourceSettingNetExport { BaseDirectory = lsDir, SourceFile = "Texte.dll", TargetDirectory = Path.Combine(lsDir, "en"), TargetCulture = lEnglish, ExportEmptyStrings = true };
                 lExport.CreateResourceHandler().Export(lTable);
                 Assert.True(File.Exists(Path.Combine(lsDir, "en", "Texte.resources.dll")));
 
@@ -577,6 +592,7 @@ namespace nsBELLATIA.nsTests
                 Assert.Equal("Hello {0}", lManager.GetString("Gruss", lEnglish));
                 Assert.Equal("Tschuess", lManager.GetString("Ende", lEnglish));
                 Assert.Equal("Hallo {0}", lManager.GetString("Gruss", CultureInfo.InvariantCulture));
+                Assert.Equal(new byte[] { 1, 2, 3 }, lManager.GetObject("Bild", lEnglish));
             }
             finally
             {

@@ -428,7 +428,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsResourceHandling
             string lKeyToCompare = AIResourceFileKey + "/" + lResourceKey;
             string lTranslatedValue = _dataTable.GetRowValueForCulture(lKeyToCompare, _exportSetting.TargetCulture);
             string lExportedValue = this.GetExportValue(AIResource.Value as string, lTranslatedValue, lResourceKey);
-            AIWriter.AddResource(lResourceKey, lExportedValue);
+            AIWriter.AddResource(lResourceKey, (AIResource.Value is string) ? lExportedValue : AIResource.Value);
         }
         private void SignTargetAssembly(string AITargetAssemblyPath)
         {
