@@ -62,6 +62,19 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork
                     return default(TypeDatagram);
                 }
 
+                // the received markup may create nothing but the datagram itself (and x:Null) and set only its own members (and xml:base): check before loading it
+                using (System.Xaml.XamlXmlReader lXamlReader = new System.Xaml.XamlXmlReader(new System.IO.MemoryStream(AIData), XamlReader.GetWpfSchemaContext()))
+                {
+                    while (lXamlReader.Read())
+                    {
+                        if ((lXamlReader.NodeType == System.Xaml.XamlNodeType.StartObject && lXamlReader.Type != System.Xaml.XamlLanguage.Null && !typeof(TypeDatagram).IsAssignableFrom(lXamlReader.Type.UnderlyingType))
+                            || (lXamlReader.NodeType == System.Xaml.XamlNodeType.StartMember && ((lXamlReader.Member.IsDirective && lXamlReader.Member != System.Xaml.XamlLanguage.Base) || lXamlReader.Member.IsAttachable)))
+                        {
+                            return default(TypeDatagram);
+                        }
+                    }
+                }
+
                 using (System.IO.MemoryStream lMemoryStream = new System.IO.MemoryStream(AIData))
                 {
                     return
