@@ -404,7 +404,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
                 {
                     twWindow.Owner = AIOwner;
                 }
-                twWindow.SetOrUpdateSharedData<Object>(RESULT_KEY, null);
+                twWindow.SetOrUpdateSharedData<TypeResultData>(RESULT_KEY, default(TypeResultData));
 
                 bool? bReturnValue = twWindow.ShowDialog();
                 return new TAssistantResult<TypeResultData>(bReturnValue.GetValueOrDefault() && bReturnValue.HasValue, (TypeResultData) twWindow.GetSharedData<TypeResultData>(RESULT_KEY));

@@ -142,7 +142,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsPdfPageExtraction
         throw new ArgumentNullException("AIFileName");
 
       AssertNoError(() =>
-       { return QuickPDFLoadFromFile(_iInstance, Encoding.UTF8.GetBytes(AIFileName)); });
+       { return QuickPDFLoadFromFile(_iInstance, Encoding.UTF8.GetBytes(AIFileName + "\0")); });
     }
 
     /// <summary>
@@ -155,7 +155,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsPdfPageExtraction
     internal void RenderPageToFile(int AIDPI, int AIPageNumber, int AIOptions, string AIFileName)
     { 
       AssertNoError(() => 
-      { return QuickPDFRenderPageToFile(_iInstance, AIDPI, AIPageNumber, AIOptions, Encoding.UTF8.GetBytes(AIFileName)); });
+      { return QuickPDFRenderPageToFile(_iInstance, AIDPI, AIPageNumber, AIOptions, Encoding.UTF8.GetBytes(AIFileName + "\0")); });
     } 
 
     /// <summary>

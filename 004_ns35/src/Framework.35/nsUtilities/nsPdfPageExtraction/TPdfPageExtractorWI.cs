@@ -136,6 +136,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsPdfPageExtraction
 			catch (Exception e)
 			{
 				TExceptionPolicy.HandleException(e, TPdfPageExtractorWIRES.Exception_PolicyName);
+				throw;
 			}
 		}
 

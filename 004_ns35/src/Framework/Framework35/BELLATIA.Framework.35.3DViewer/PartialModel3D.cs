@@ -17,8 +17,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
         private List<TTriangle3D> _lTriangles = null;
 
         /// <summary>
-        /// The default brush that is used to fill this model.
+        /// The default brush that is used to fill this model (brushes cannot be serialized: after deserializing it is the constructor's default).
         /// </summary>
+        [NonSerialized()]
         private Brush _bDefaultFillBrush = null;
 
         /// <summary>
@@ -91,6 +92,12 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
             _mgMesh.Positions.Add(AITriangle.Point0.CreatePoint3D());
             _mgMesh.Positions.Add(AITriangle.Point1.CreatePoint3D());
             _mgMesh.Positions.Add(AITriangle.Point2.CreatePoint3D());
+        }
+
+        [System.Runtime.Serialization.OnDeserialized()]
+        private void OnDeserialized(System.Runtime.Serialization.StreamingContext AIContext)
+        {
+            _bDefaultFillBrush = System.Windows.Media.Brushes.OrangeRed;
         }
 
         #endregion

@@ -22,6 +22,12 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
         {
             List<TTriangle3D> lTriangles = new List<TTriangle3D>();
 
+            //The ear test below takes the points clockwise (as TTriangle3D does): turn counterclockwise points round
+            if (AIPoints.Select((P, i) => (P.Y + AIPoints[(i + 1) % AIPoints.Length].Y) * (AIPoints[(i + 1) % AIPoints.Length].X - P.X)).Sum() < 0)
+            {
+                AIPoints = Enumerable.Reverse(AIPoints).ToArray();
+            }
+
             //Triangulate until there are only three points left
             TTriangle3D NewTriangle;
             while (AIPoints.Length > 3)
