@@ -34,9 +34,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsThreading
         {
             DateTime dtStart = this.OnGetFirstCycle();
 
-            if (dtStart > DateTime.Now)
+            DateTime dtNow = DateTime.Now;
+            if (dtStart > dtNow)
             {
-                TimeSpan tsToWait = dtStart - DateTime.Now;
+                TimeSpan tsToWait = dtStart - dtNow;
                 Thread.Sleep(tsToWait);
             }
 

@@ -115,7 +115,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsPackage
                 }
                 finally
                 {
-                    lSource.Close();
+                    if (lSource != null)
+                    {
+                        lSource.Close();
+                    }
                 }
 
 
@@ -149,7 +152,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsPackage
 
             try
             {
-                lSource = new FileStream(AIPackageFileName, FileMode.Open);
+                lSource = new FileStream(AIPackageFileName, FileMode.Open, FileAccess.Read);
                 try
                 {
                     TPackageManager.ExtractPackage(lSource, AIPackageExtractPath);
