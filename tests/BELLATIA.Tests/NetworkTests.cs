@@ -148,10 +148,15 @@ namespace nsBELLATIA.nsTests
                     Assert.Contains("Connection:Keep-Alive\r\n", sGet);
                     Assert.Contains("Content-Type:text/plain\r\n", sGet);
                     Assert.EndsWith("\r\n\r\nGET|/info|a=1;b=x y;", sGet);
+                    Assert.StartsWith("HTTP/1.1 500 Interner Server-Fehler\r\n", Request(soKeepAlive, "GET /fail HTTP/1.1\r\nHost: localhost\r\n\r\n"));  // Verbindung bleibt
 
                     // zweite Anfrage auf derselben Verbindung, Formular mit Kodierung aus REQUESTENCODING
                     string sForm = Request(soKeepAlive, Post("HTTP/1.1", "application/x-www-form-urlencoded", "x=hallo+welt&y=%C3%A4&REQUESTENCODING=utf-8"));
                     Assert.EndsWith("POST|/post|x=hallo welt;y=\u00e4;REQUESTENCODING=utf-8;", sForm);
+
+                    // fehlerhafte Anfrage: Antwort 400, danach wird die Verbindung geschlossen
+                    Assert.StartsWith("HTTP/1.1 400 Ungültige Anfrage\r\n", Request(soKeepAlive, "GET /info HTTP/1.1\r\nContent-Length: x\r\n\r\n"));
+                    Assert.True(soKeepAlive.Poll(5000000, SelectMode.SelectRead) && soKeepAlive.Receive(new byte[1]) == 0);
                 }
 
                 using (Socket soClose = Connect(hsServer))
@@ -167,6 +172,16 @@ namespace nsBELLATIA.nsTests
                     Assert.EndsWith("POST|/post|feld=a+b%41;umlaut=\u00e4;REQUESTENCODING=utf-8;datei=a.txt;|datei:Zeile1\r\nZeile2", sMultipart);
                     Assert.Equal(0, soClose.Receive(new byte[1]));
                 }
+
+                using (Socket soLower = Connect(hsServer))
+                {
+                    // Header-Namen in Kleinbuchstaben
+                    string sBody = "--GRENZE\r\nContent-Disposition: form-data; name=\"feld\"\r\n\r\nwert\r\n--GRENZE--\r\n";
+                    string sLower = Request(soLower, "POST /post HTTP/1.1\r\ncontent-type: multipart/form-data; boundary=GRENZE\r\n" +
+                                                     "content-length: " + sBody.Length + "\r\nconnection: close\r\n\r\n" + sBody);
+                    Assert.Contains("Connection:close\r\n", sLower);
+                    Assert.EndsWith("POST|/post|feld=wert;", sLower);
+                }
             }
             finally
             {
@@ -179,7 +194,7 @@ namespace nsBELLATIA.nsTests
         [Theory]
         [InlineData("/missing", "HTTP/1.1 404 Nicht gefunden\r\n", "Content-Length:0\r\n")]
         [InlineData("/redirect", "HTTP/1.1 302 Vorübergehend verschoben\r\n", "Location:/ziel\r\n")]
-        [InlineData("/fail", null, null)]
+        [InlineData("/fail", "HTTP/1.1 500 Interner Server-Fehler\r\n", "Content-Length:0\r\n")]
         public void W1_HttpServerStatusCodesAndHandlerErrors(string ADocument, string AStatusLine, string AHeaderLine)
         {
             ILogServer lsLog = NewLog();
@@ -189,17 +204,33 @@ namespace nsBELLATIA.nsTests
                 using (Socket soClient = Connect(hsServer))
                 {
                     string sResponse = Request(soClient, "GET " + ADocument + " HTTP/1.0\r\n\r\n");
-                    if (AStatusLine == null)
+                    if (ADocument == "/fail")
                     {
-                        // Ausnahme im Handler: keine Antwort, Verbindung wird geschlossen, Fehler im Log
-                        Assert.Null(sResponse);
+                        // Ausnahme im Handler: Antwort 500, Fehler im Log
                         Assert.True(lsLog.GetLogFailureCounter() > 0);
                         Assert.Contains("Handler-Fehler", FailureText(lsLog));
-                        return;
                     }
                     Assert.StartsWith(AStatusLine, sResponse);
                     Assert.Contains(AHeaderLine, sResponse);
                     Assert.EndsWith("\r\n\r\n", sResponse);
+                }
+            }
+            finally
+            {
+                hsServer.InActive();
+            }
+        }
+
+        [Fact]
+        public void W1_HttpServerEndsWaitingForMissingBody()
+        {
+            TTestHttpServer hsServer = Start(new TTestHttpServer(NewLog()));
+            try
+            {
+                using (Socket soClient = Connect(hsServer))
+                {
+                    // 10 Bytes angekündigt, 5 gesendet: nach der Wartezeit von 10 Sekunden wird die Verbindung getrennt
+                    Assert.Null(Request(soClient, Post("HTTP/1.0", "text/plain", "12345").Replace("Content-Length: 5", "Content-Length: 10")));
                 }
             }
             finally
@@ -220,6 +251,7 @@ namespace nsBELLATIA.nsTests
         public void W2_TcpServerRunsOwnProtocolAndLogsFailedRequests()
         {
             ILogServer lsLog = NewLog();
+            Assert.Equal(1024, new TTcpServer(lsLog).ServerPort);                // Standard-Verbindungstyp TTcpConnection
             TTestTcpServer tsServer = Start(new TTestTcpServer(lsLog));
             try
             {
@@ -273,6 +305,7 @@ namespace nsBELLATIA.nsTests
 
             Assert.Equal("a\r\nb", Latin1.GetString(TStringParser.ExtractCutLast(Latin1.GetBytes("a\r\nb\r\nc"), Latin1.GetBytes("\r\n"))));
             Assert.Equal("abc", Latin1.GetString(TStringParser.ExtractCutLast(Latin1.GetBytes("abc"), Latin1.GetBytes("\r\n"))));
+            Assert.Equal("a", Latin1.GetString(TStringParser.ExtractCutLast(Latin1.GetBytes("a\r\n\n"), Latin1.GetBytes("\r\n"))));  // "\n" bricht den Teiltreffer
         }
     }
 }

@@ -164,6 +164,7 @@ namespace nsBELLATIA.nsNetwork {
 						return bBuffer;
 					}
 				} else {
+					i += ASeperator.Length - 1 - iSeperatorLength;
 					iSeperatorLength = ASeperator.Length - 1;
 				}
 

@@ -27,9 +27,9 @@ namespace nsBELLATIA.nsNetwork.nsTcp
             }
 
             // Typ ableitung prüfen
-            if (!ATcpConnectionTyp.IsSubclassOf(typeof(TTcpConnection)))
+            if (!typeof(TTcpConnection).IsAssignableFrom(ATcpConnectionTyp))
             {
-                throw new ArgumentException("ATcpConnectionTyp", "ATcpConnectionTyp muß von TTcpConnection abgeleitet sein");
+                throw new ArgumentException("ATcpConnectionTyp muß von TTcpConnection abgeleitet sein", "ATcpConnectionTyp");
             }
 
             _lsLogServer = ALogServer;

@@ -83,6 +83,7 @@ namespace nsBELLATIA.nsNetwork.nsTcp
             }
             catch (Exception)
             {
+                clSender.Close();
             }
         }
 

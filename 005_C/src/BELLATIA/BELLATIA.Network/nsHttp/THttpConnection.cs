@@ -100,7 +100,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
 
         while (ARequestBuilder.ContentLength > msTarget.Length)
         {
-          iBytesRead = _soClient.Receive(iChunkBuffer, 0, iChunkSize, SocketFlags.None);
+          iBytesRead = (_soClient.Available > 0) ? _soClient.Receive(iChunkBuffer, 0, iChunkSize, SocketFlags.None) : 0;
           msTarget.Write(iChunkBuffer, 0, iBytesRead);
           if (iBytesRead <= 0)
           {
@@ -432,6 +432,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
     {
       try
       {
+        _bKeepAlive = false;
         if (!ProcessRequest(ARequest, AResponse))
         {
           _log.AddLog(new TLogEntry_Internal("Fehler beim bearbeiten des Requests", TLogTypes.Error));
@@ -464,6 +465,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
           throw (E);
 
         _log.AddLog(new TLogEntry_Internal("Fehler [{0}] beim verarbeiten eines Client-Requests", TLogTypes.Error, E.ToString()));
+        ProcessResponse(AResponse);
         return false;
       }
 

@@ -219,7 +219,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
 
         public void ClearRawHeader()
         {
-            _hdRawHeader = new Hashtable();
+            _hdRawHeader = new Hashtable(StringComparer.OrdinalIgnoreCase);
             _sbRawHeader = new StringBuilder();
         }
 
@@ -234,7 +234,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
 
             try
             {
-                _hdRawHeader.Add(HttpUtility.UrlDecode(sKey), HttpUtility.UrlDecode(sSegments));
+                _hdRawHeader.Add(sKey, sSegments);
             }
             catch (ArgumentException ex)
             {

@@ -148,7 +148,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
         // Constructor
         public THttpRequestInfo(ILog ALog) : base(ALog) 
         {
-            _hdRawHeader = new Hashtable(); 
+            _hdRawHeader = new Hashtable(StringComparer.OrdinalIgnoreCase); 
             _lParams = new List<THttpParam>();
             _hdFormData = new Hashtable(); 
             _msPostBuffer = new MemoryStream();
