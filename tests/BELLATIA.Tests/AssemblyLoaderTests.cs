@@ -13,6 +13,7 @@ namespace nsBELLATIA.nsTests
     {
         public string Name;
         public int Count;
+        public object Tag;
 
         public TLoaderTarget() { }
 
@@ -36,6 +37,11 @@ namespace nsBELLATIA.nsTests
             int iSumme = 0;
             foreach (int iValue in AValues) iSumme += iValue;
             return iSumme;
+        }
+
+        public string Beschreibe(string APrefix = null)
+        {
+            return APrefix + Name;
         }
     }
 
@@ -76,12 +82,18 @@ namespace nsBELLATIA.nsTests
             Assert.True(meAdd.Execute());
             Assert.Equal(10, meAdd.Result);
             Assert.Equal(10, fiCount.Value);
-            Assert.Equal(3, clTarget.FieldList.Count);                                            // zwei Felder und die Eigenschaft
+            Assert.Equal(4, clTarget.FieldList.Count);                                            // drei Felder und die Eigenschaft
             Assert.Equal(20, clTarget.FieldList.getFieldByName("Doppelt").Value);
             TMethod meSumme = clTarget.MethodList.getMethodByName("Summe");
             meSumme.ArgumentList[0].Value = new int[] { 1, 2, 3 };                                 // Array-Argument
             Assert.True(meSumme.Execute());
             Assert.Equal(6, meSumme.Result);
+            System.Collections.ArrayList alTag = new System.Collections.ArrayList();
+            clTarget.FieldList.getFieldByName("Tag").Value = alTag;                               // abgeleiteter Typ in ein object-Feld
+            Assert.Same(alTag, clTarget.FieldList.getFieldByName("Tag").Value);
+            TMethod meBeschreibe = clTarget.MethodList.getMethodByName("Beschreibe");
+            Assert.True(meBeschreibe.Execute());                                                  // Argument bleibt null
+            Assert.Equal("Zähler", meBeschreibe.Result);
             Assert.Equal(0, lsLog.GetLogFailureCounter());
 
             // Strong-Name-Prüfung: passender Public-Key lädt, fremder wird abgewiesen

@@ -211,13 +211,13 @@ namespace nsBELLATIA
                         {
                             if(_fiFieldInfo != null)
                             {
-                                Object OConverted = Convert.ChangeType(value, _fiFieldInfo.FieldType);
+                                Object OConverted = _fiFieldInfo.FieldType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, _fiFieldInfo.FieldType);
                                 _fiFieldInfo.SetValue(ObjectRef.Obj, OConverted);
 
                             }
                             else
                             {
-                                _piPropertyInfo.SetValue(ObjectRef.Obj,Convert.ChangeType(value, _piPropertyInfo.PropertyType),null);
+                                _piPropertyInfo.SetValue(ObjectRef.Obj,_piPropertyInfo.PropertyType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, _piPropertyInfo.PropertyType),null);
                             }
                         }
                         catch(InvalidCastException Exception_Thrown)
@@ -751,7 +751,7 @@ namespace nsBELLATIA
                         typeMustValue = _piParaInfo.ParameterType.GetElementType(); 
                     }
 
-                    if(typeMustValue.IsInstanceOfType(AValue))
+                    if(typeMustValue.IsInstanceOfType(AValue) || (AValue == null && (!typeMustValue.IsValueType || Nullable.GetUnderlyingType(typeMustValue) != null)))
                     {
                         _oValue = AValue;
                     }
