@@ -114,9 +114,23 @@ namespace nsBELLATIA.nsTests
             TProcessInfo20 lpiInfo = new TProcessInfo20(Process.GetCurrentProcess());
             Assert.True(lpiInfo.CheckIfProcessInIdleState(1000));
             Assert.False(lpiInfo.CheckIfProcessInIdleState(-1));
+            ProcessControlTests.WhileBusy(() => Assert.False(lpiInfo.CheckIfProcessInIdleState(1)));  // busy above one percent
             DateTime ldtStart = DateTime.Now;
             lpiInfo.DynamicSleep(0, -1, 0);  // never idle: the wait ends at its timeout
             Assert.True((DateTime.Now - ldtStart).TotalSeconds < 5);
+        }
+
+        [Fact]
+        public void F3_ProcessControl20StartsAgainAfterTheProcessEndedByItself()
+        {
+            ProcessControlTests.WithRunningExe(delegate(FileInfo lfiSleep, Process lpSleep)
+            {
+                TProcessControl20 lpcControl = new TProcessControl20(lfiSleep);
+                lpSleep.Kill();
+                lpSleep.WaitForExit();
+                // Start launches it afresh; under Mono WaitForInputIdle answers false, so Start then reports a failure
+                Assert.StartsWith("Server konnte nicht", Assert.Throws<ApplicationException>(() => lpcControl.Start()).Message);
+            });
         }
 
         #endregion

@@ -31,6 +31,23 @@ namespace nsBELLATIA.nsTests
             }
         }
 
+        /// <summary>Runs AIAction while one thread of this process spins.</summary>
+        internal static void WhileBusy(Action AIAction)
+        {
+            int liStop = 0;
+            System.Threading.Thread ltBusy = new System.Threading.Thread(() => { while (System.Threading.Volatile.Read(ref liStop) == 0) { } });
+            ltBusy.Start();
+            try
+            {
+                AIAction();
+            }
+            finally
+            {
+                System.Threading.Volatile.Write(ref liStop, 1);
+                ltBusy.Join();
+            }
+        }
+
         [Fact]
         public void F3_AttachesToRunningProcessAndStopsIt()
         {
@@ -52,27 +69,32 @@ namespace nsBELLATIA.nsTests
         }
 
         [Fact]
+        public void F3_StartsAgainAfterTheProcessEndedByItself()
+        {
+            WithRunningExe(delegate(FileInfo lfiSleep, Process lpSleep)
+            {
+                TProcessControl lpcControl = new TProcessControl(lfiSleep);
+                lpSleep.Kill();
+                lpSleep.WaitForExit();
+                // Start launches it afresh; under Mono WaitForInputIdle answers false, so Start then reports a failure
+                Assert.StartsWith("Server konnte nicht", Assert.Throws<ApplicationException>(() => lpcControl.Start()).Message);
+            });
+        }
+
+        [Fact]
         public void F3_ProcessInfoIdleCheck()
         {
             // Mono gives the processor time of this process only: it is idle, then busy with one spinning thread
-            double ldHalfACore = 0.5 / Environment.ProcessorCount;   // share of all processors
+            double ldHalfACore = 50.0 / Environment.ProcessorCount;   // percent of all processors
             TProcessInfo lpiInfo = new TProcessInfo(Process.GetCurrentProcess());
             Assert.True(lpiInfo.CheckIfProcessInIdleState(ldHalfACore));
-            int liStop = 0;
-            System.Threading.Thread ltBusy = new System.Threading.Thread(() => { while (System.Threading.Volatile.Read(ref liStop) == 0) { } });
-            ltBusy.Start();
-            try
+            WhileBusy(delegate
             {
                 Assert.False(lpiInfo.CheckIfProcessInIdleState(ldHalfACore));
                 DateTime ldtStart = DateTime.Now;
                 lpiInfo.DynamicSleep(0, ldHalfACore, 1);                   // waits while busy until the timeout
                 Assert.True((DateTime.Now - ldtStart).TotalSeconds >= 1);
-            }
-            finally
-            {
-                System.Threading.Volatile.Write(ref liStop, 1);
-                ltBusy.Join();
-            }
+            });
             Assert.Throws<ArgumentNullException>(() => new TProcessInfo(null));
         }
     }

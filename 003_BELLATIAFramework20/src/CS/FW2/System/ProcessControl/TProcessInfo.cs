@@ -35,7 +35,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
                 _pInfo.Refresh();
                 var ldTime2 = _pInfo.UserProcessorTime.TotalMilliseconds;
 
-                var ldCurrentProcessorTimePercentage = (ldTime2 - ldTime1) / (100 * Environment.ProcessorCount);
+                var ldCurrentProcessorTimePercentage = (ldTime2 - ldTime1) * 100 / (100 * Environment.ProcessorCount);
 
                 lbResult = ldCurrentProcessorTimePercentage < AIProcessorIdleLimitInPercent;
             }

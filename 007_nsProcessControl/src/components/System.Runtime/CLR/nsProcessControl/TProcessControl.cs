@@ -16,7 +16,7 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
       string windowName);
     // Get the handle to a window's enclosing window ("parent" in this case). 
     [DllImport("user32.dll", EntryPoint = "GetParent")]
-    private static extern int GetParent(ref int hWnd);
+    private static extern int GetParent(int hWnd);
     // Iterate through the list of windows. 
     [DllImport("user32.dll", EntryPoint = "GetWindow")]
     private static extern int GetWindow(int hWnd, int uCmd);
@@ -37,7 +37,7 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
         // Iterate through all open windows. 
         while (intH != 0) {
           // If the window has no parent
-          if (GetParent(ref intH) == 0) {
+          if (GetParent(intH) == 0) {
             // Get the process id for the window. 
             lpdwProcessId = 0;
             GetWindowThreadProcessId(intH, ref lpdwProcessId);
@@ -78,10 +78,13 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
         if (iOffset > -1) sFileName = sFileName.Substring(0, iOffset);
         pProcessList = Process.GetProcessesByName(sFileName, _sMachineName);
         foreach (Process pItem in pProcessList) {
-          if ((pItem != null) && (pItem.MainModule != null) && (pItem.MainModule.FileName.ToUpper() == AFileInfo.FullName.ToUpper())) {
-            pProcess = pItem;
-            return pProcess;
+          try {
+            if ((pItem != null) && (pItem.MainModule != null) && (pItem.MainModule.FileName.ToUpper() == AFileInfo.FullName.ToUpper())) {
+              pProcess = pItem;
+              return pProcess;
+            }
           }
+          catch (Exception) { } // main module not readable: not the searched process, go on with the next one
         }
       }
       catch (Exception) { }
@@ -121,7 +124,7 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
 
     public void Start() {
       try {
-        if (_pProcess != null) return;
+        if (_pProcess != null && !_pProcess.HasExited) return;
         if (_bIsService) {
           ServiceController scService = GetServiceController();
           try {
@@ -141,7 +144,10 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
         }
         else {
           _pProcess = Process.Start(_fiProcessExeFile.FullName);
-          if (!_pProcess.WaitForInputIdle(60000)) {
+          bool bIdle;
+          try { bIdle = _pProcess.WaitForInputIdle(60000); }
+          catch (InvalidOperationException) { bIdle = true; } // no window (console program): nothing to wait for
+          if (!bIdle) {
             throw new ApplicationException("Der Process [" + _fiProcessExeFile.FullName + "] hat nach dem Starten den Zustand 'Running' nicht erreicht!");
           }
         }
@@ -154,18 +160,20 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
 
     public void Stop() {
       try {
-        if (_pProcess == null) return;
+        if (_pProcess == null && !_bIsService) return;
         if (_bIsService) {
           ServiceController scService = GetServiceController();
           try {
-            scService.Stop();
-            scService.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 60));
+            if (scService.Status != ServiceControllerStatus.Stopped) {
+              scService.Stop();
+              scService.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 60));
+            }
           }
           finally {
             scService.Close();
           }
         }
-        if (!_pProcess.HasExited) {
+        if (_pProcess != null && !_pProcess.HasExited) {
           _pProcess.CloseMainWindow();
           if (_sMachineName == ".") CloseApp(_pProcess);
           if (!_pProcess.WaitForExit(60000)) {

@@ -22,7 +22,7 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
         Thread.Sleep(100);
         _pInfo.Refresh();
         iTicks2 = _pInfo.UserProcessorTime.TotalMilliseconds;
-        dRelativTicksProcess = (iTicks2 - iTicks1) / (100 * Environment.ProcessorCount);
+        dRelativTicksProcess = (iTicks2 - iTicks1) * 100 / (100 * Environment.ProcessorCount);
         bRetValue = dRelativTicksProcess < AProcessorIdleLimitInPercent;
       }
       catch { bRetValue = true; }

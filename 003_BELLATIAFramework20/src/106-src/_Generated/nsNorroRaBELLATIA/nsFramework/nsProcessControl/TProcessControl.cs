@@ -17,7 +17,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
         private static extern int FindWindow(string className, string windowName);
 
         [DllImport("user32")]
-        private static extern int GetParent(ref int hWnd);
+        private static extern int GetParent(int hWnd);
 
         [DllImport("user32")]
         private static extern int GetWindow(int hWnd, int uCmd);
@@ -96,7 +96,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
             try
             {
                 // do nothing if the process is running
-                if (_pProcess != null) 
+                if (_pProcess != null && !_pProcess.HasExited) 
                     return;
 
                 if (_bIsService)
@@ -119,7 +119,10 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
                 else
                 {
                     _pProcess = System.Diagnostics.Process.Start(_fiProcessExeFile.FullName);
-                    if (!_pProcess.WaitForInputIdle(60000))
+                    bool lbIdle;
+                    try { lbIdle = _pProcess.WaitForInputIdle(60000); }
+                    catch (InvalidOperationException) { lbIdle = true; } // no window (console program): nothing to wait for
+                    if (!lbIdle)
                         throw new ApplicationException(
                           string.Format(TProcessControlRES.Exception_ServiceCanNotArriveRuningState, _fiProcessExeFile.FullName));
                 }
@@ -137,7 +140,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
         {
             try
             {
-                if (_pProcess == null)  
+                if (_pProcess == null && !_bIsService)  
                     return;
 
                 if (_bIsService)
@@ -146,13 +149,16 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
                     ServiceController service = GetServiceController();
                     try
                     {
-                        service.Stop();         
-                        service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 60));
+                        if (service.Status != ServiceControllerStatus.Stopped)
+                        {
+                            service.Stop();         
+                            service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 60));
+                        }
                     }
                     finally { service.Close(); }
                 }
                 
-                if (!_pProcess.HasExited)
+                if (_pProcess != null && !_pProcess.HasExited)
                 {
                     _pProcess.CloseMainWindow();
                     if (_sMachineName == ".")
@@ -183,7 +189,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
             int iHandle = FindWindow(null, null);
             while (iHandle != 0)
             {
-                if (GetParent(ref iHandle) == 0)
+                if (GetParent(iHandle) == 0)
                 {
                     int ProcessId = 0;
                     GetWindowThreadProcessId(iHandle, ref ProcessId);
@@ -232,11 +238,16 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
                     sProcessName = sProcessName.Substring(0, iPos);
                 foreach (Process clProcess in Process.GetProcessesByName(sProcessName, _sMachineName))
                 {
-                    if (clProcess != null && clProcess.MainModule != null)
+                    try
                     {
-                        if (clProcess.MainModule.FileName.ToUpper() == AIFileInfo.FullName.ToUpper())
-                            return clProcess;
+                        if (clProcess != null && clProcess.MainModule != null)
+                        {
+                            if (clProcess.MainModule.FileName.ToUpper() == AIFileInfo.FullName.ToUpper())
+                                return clProcess;
+                        }
                     }
+                    catch (Exception)
+                    { } // main module not readable: not the searched process, go on with the next one
                 }
             }
             catch (Exception) 
