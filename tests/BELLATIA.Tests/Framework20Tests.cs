@@ -339,6 +339,13 @@ namespace nsBELLATIA.nsTests
             Assert.Equal("OnCreateUser returned no resource user.", Assert.Throws<InvalidOperationException>(() => lrResource.Acquire()).Message);
             Assert.Equal(2, lrResource.Connects);
             Assert.StartsWith("The connection string must not be empty.", Assert.Throws<ArgumentException>(() => new TResourceConnection("")).Message);
+
+            // two threads compare the same pair, one each way round: neither waits for the other for ever
+            TResourceConnection lrcEins = new TResourceConnection("Server=eins"), lrcZwei = new TResourceConnection("Server=eins");
+            System.Threading.ThreadStart ltsCompare = () => { for (int i = 0; i < 100000 && lrcEins == lrcZwei && lrcZwei == lrcEins; i++) { } };
+            System.Threading.Thread[] latCompare = { new System.Threading.Thread(ltsCompare) { IsBackground = true }, new System.Threading.Thread(ltsCompare) { IsBackground = true } };
+            Array.ForEach(latCompare, t => t.Start());
+            Assert.True(latCompare.All(t => t.Join(20000)));
         }
 
         #endregion

@@ -28,8 +28,9 @@ namespace nsBELLATIA.nsFramework.ns20.nsWinForms {
         /// <param name="AICaption">Caption of the form</param>
         /// <param name="AIMessages">Exception messages to show</param>
         public static void ShowDialog(string AICaption, string[] AIMessages) {
-            TExceptionForm Form = new TExceptionForm(AICaption, AIMessages);
-            Form.ShowDialog();
+            using (TExceptionForm Form = new TExceptionForm(AICaption, AIMessages)) {
+                Form.ShowDialog();
+            }
 
         }
         /// <summary>

@@ -48,7 +48,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsPooling
                 string[] lsKeyValueList = lsKeyValue.Split(new string[] { "=" }, 2, StringSplitOptions.None);
                 if (lsKeyValueList != null && lsKeyValueList.Length >= 2)
                 {
-                    _dssKeyValueList.Add(lsKeyValueList[0].Trim(), lsKeyValueList[1].Trim());
+                    _dssKeyValueList[lsKeyValueList[0].Trim()] = lsKeyValueList[1].Trim();
                 }
             }
         }
@@ -175,25 +175,27 @@ namespace nsBELLATIA.nsFramework.ns20.nsPooling
                 return false;
             }
 
-            // Return true if the fields match:
+            // Return true if the fields match (the second list is copied first, so no two locks are held at once):
+            Dictionary<string, string> ldssKeyValueList2;
+            lock (AIRessource2._dssKeyValueList)
+            {
+                ldssKeyValueList2 = new Dictionary<string, string>(AIRessource2._dssKeyValueList);
+            }
             lock (AIRessource1._dssKeyValueList)
             {
-                lock (AIRessource2._dssKeyValueList)
+                if (AIRessource1._dssKeyValueList.Count != ldssKeyValueList2.Count)
                 {
-                    if (AIRessource1._dssKeyValueList.Count != AIRessource2._dssKeyValueList.Count)
+                    return false;
+                }
+                foreach (KeyValuePair<string, string> lrmPair in ldssKeyValueList2)
+                {
+                    if (!AIRessource1._dssKeyValueList.ContainsKey(lrmPair.Key))
                     {
                         return false;
                     }
-                    foreach (KeyValuePair<string, string> lrmPair in AIRessource2._dssKeyValueList)
+                    if (AIRessource1._dssKeyValueList[lrmPair.Key] != lrmPair.Value)
                     {
-                        if (!AIRessource1._dssKeyValueList.ContainsKey(lrmPair.Key))
-                        {
-                            return false;
-                        }
-                        if (AIRessource1._dssKeyValueList[lrmPair.Key] != lrmPair.Value)
-                        {
-                            return false;
-                        }
+                        return false;
                     }
                 }
             }
