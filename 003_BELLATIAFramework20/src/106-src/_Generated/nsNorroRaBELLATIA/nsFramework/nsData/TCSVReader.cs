@@ -51,7 +51,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsData
 			AIStream.Seek(0, SeekOrigin.Begin);
 			StreamReader Reader = new StreamReader(AIStream);
 			string sBuffer = Reader.ReadToEnd();
-			_a_sBufferLines = SplitLines(sBuffer);
+			_a_sBufferLines = sBuffer.Split(new string[] {_sLineSeparator}, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 
@@ -71,7 +71,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsData
 			AIStream.Seek(0, SeekOrigin.Begin);
 			StreamReader Reader = new StreamReader(AIStream, AIEncoding);
 			string sBuffer = Reader.ReadToEnd();
-			_a_sBufferLines = SplitLines(sBuffer);
+			_a_sBufferLines = sBuffer.Split(new string[] {_sLineSeparator}, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		public TCSVReader(string AIStream, string AIValueSeparator, string AILineSeparator)
@@ -85,7 +85,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsData
 
 			_sValueSeparator = AIValueSeparator;
 			_sLineSeparator = AILineSeparator;
-			_a_sBufferLines = SplitLines(AIStream);
+			_a_sBufferLines = AIStream.Split(new string[] {_sLineSeparator}, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		/// <summary>
@@ -177,25 +177,6 @@ namespace nsBELLATIA.nsFramework.ns20.nsData
 			}
 			a_Return.Add(sResult.ToString());
 			return a_Return.ToArray();
-		}
-
-		/// <summary>
-		/// Teilt den Puffer in Zeilen; ein Zeilentrenner innerhalb von Doppelhochkommata gehört zum Wert.
-		/// </summary>
-		private string[] SplitLines(string AIBuffer)
-		{
-			List<string> a_sLines = new List<string>();
-			bool bInQuote = false;
-			foreach (string sPart in AIBuffer.Split(new string[] {_sLineSeparator}, StringSplitOptions.None))
-			{
-				if (bInQuote)
-					a_sLines[a_sLines.Count - 1] += _sLineSeparator + sPart;
-				else
-					a_sLines.Add(sPart);
-				bInQuote ^= sPart.Split('\"').Length % 2 == 0; // ungerade Anzahl Doppelhochkommata
-			}
-			a_sLines.RemoveAll(String.IsNullOrEmpty);
-			return a_sLines.ToArray();
 		}
 	}
 }
