@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using nsBELLATIA.nsThreadManager;
 using Xunit;
 
@@ -65,6 +66,13 @@ namespace nsBELLATIA.nsTests
             Assert.Equal(TThreadManagerWorkitemState.tmwsQueued, lwiQueued.State);
             lwiQueued.Abort();
             Assert.Equal(TThreadManagerWorkitemState.tmwsCancel, lwiQueued.State);
+            // waiting for a cancelled item ends at once, with or without a timeout
+            Task<bool> ltWait = Task.Run(() => lwiQueued.WaitForResult());
+            Assert.True(ltWait.Wait(10000) && ltWait.Result);
+            Assert.True(lwiQueued.WaitForResult(5000));
+            // and so does waiting for a running item that was aborted
+            lwiBlockers[0].Abort();
+            Assert.True(lwiBlockers[0].WaitForResult());
             lmreRelease.Set();
 
             Assert.True(lwiFailing.WaitForResult(5000));
@@ -72,6 +80,17 @@ namespace nsBELLATIA.nsTests
             Assert.False(lbCancelledRan);
             Assert.Throws<ArgumentNullException>(() => ltmManager.AddWorkitem(null, null));
             ltmManager.Close();
+
+            // Close cancels the items still queued, their waits end
+            TThreadManager ltmClosing = new TThreadManager(1);
+            ManualResetEvent lmreHold = new ManualResetEvent(false);
+            for (int i = 0; i < Environment.ProcessorCount; i++)
+                ltmClosing.AddWorkitem(delegate(object AParam) { lmreHold.WaitOne(); return null; }, null);
+            TThreadManagerWorkitem lwiLeft = ltmClosing.AddWorkitem(delegate(object AParam) { return null; }, null);
+            ltmClosing.Close();
+            lmreHold.Set();
+            Assert.True(lwiLeft.WaitForResult(5000));
+            Assert.Equal(TThreadManagerWorkitemState.tmwsCancel, lwiLeft.State);
         }
     }
 }

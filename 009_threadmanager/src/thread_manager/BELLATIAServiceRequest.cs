@@ -29,7 +29,13 @@ namespace nsBELLATIA.nsThreadManager
         public Boolean WaitForResult()
         {
             _ewhWaitForProcessing.WaitOne();
-            _thWorkingThread.Join();
+            Thread thWorkingThread = _thWorkingThread;
+
+            // abgebrochene Workitems haben keinen (gestarteten) Thread mehr
+            if (thWorkingThread != null && (thWorkingThread.ThreadState & ThreadState.Unstarted) == 0)
+            {
+                thWorkingThread.Join();
+            }
             return true;
         }
         //---------------------------------------------------------------------
@@ -37,7 +43,8 @@ namespace nsBELLATIA.nsThreadManager
         {
             if (ATimeout > 0)
             {
-                return _ewhWaitForProcessing.WaitOne(ATimeout) && _thWorkingThread.Join(ATimeout);
+                Thread thWorkingThread = _thWorkingThread;
+                return _ewhWaitForProcessing.WaitOne(ATimeout) && (thWorkingThread == null || (thWorkingThread.ThreadState & ThreadState.Unstarted) != 0 || thWorkingThread.Join(ATimeout));
             }
             else
             {
@@ -60,6 +67,7 @@ namespace nsBELLATIA.nsThreadManager
                     if (_wiState == TThreadManagerWorkitemState.tmwsQueued)
                     {
                         _wiState = TThreadManagerWorkitemState.tmwsCancel;
+                        _ewhWaitForProcessing.Set();
                         return;
                     }
                 }
@@ -300,6 +308,7 @@ namespace nsBELLATIA.nsThreadManager
                 {
                     try 
                     {
+                        oWorkitem.Abort();
                         oWorkitem._thWorkingThread.Abort();
                         oWorkitem._thWorkingThread.Join();
                     }
@@ -312,6 +321,7 @@ namespace nsBELLATIA.nsThreadManager
             }
             finally
             {
+                _ewhManagement.Close();
                 _ewhManagement = null;
                 _qWorkitems = null;
                 _thManagement = null;
