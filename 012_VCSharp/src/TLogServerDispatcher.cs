@@ -48,10 +48,11 @@ class TLogServerDispatcher : ILogServerDispatcher
 
     private void OnLogBasis(ILog ALog, TLogEntry ALogEntry)
         {
-        if (OnLogEvent == null)
+        TOnLog olOnLog = OnLogEvent;
+        if (olOnLog == null)
             return;
 
-        OnLogEvent(ALog, ALogEntry);
+        olOnLog(ALog, ALogEntry);
         } // EmitOnLogBasis
     #endregion // OnLog
 

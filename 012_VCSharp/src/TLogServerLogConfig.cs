@@ -107,11 +107,12 @@ internal class TLogConfig : ILogConfig
             {
             Process pPro = Process.GetCurrentProcess();
             String sFileNamePath = pPro.MainModule.FileName;
+            pPro.Dispose();
             if (sFileNamePath.ToUpper().IndexOf("ASPNET_WP.EXE") > -1 || sFileNamePath.ToUpper().IndexOf("W3WP.EXE") > -1)
                 {
                 Assembly asMyself = Assembly.GetCallingAssembly();
                 Uri urMyself = new Uri(asMyself.CodeBase);
-                sFileNamePath = urMyself.AbsolutePath;
+                sFileNamePath = urMyself.LocalPath;
                 }
             FileInfo fiExePath = new FileInfo(sFileNamePath);
 

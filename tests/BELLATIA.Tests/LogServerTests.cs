@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using nsXMLLayer;
 using nsXMLLayer.nsTypes;
+using nsXMLLogServer.nsLogActions;
 using nsXMLLogServer.nsLogEntrys;
 using nsXMLLogServer.nsLogServer;
 using nsXMLLogServer.nsTypes;
@@ -99,6 +100,45 @@ namespace nsBELLATIA.nsTests
                 Assert.Null(leThrown);
             Assert.Equal(2, llLog.GetLogFailureCounter());
             Assert.Same(leError, llLog.GetLastFailure());
+        }
+
+        private class TAsyncProbe : TLogActionAsync
+        {
+            public TLogEntry Entry;
+            public ManualResetEvent Done = new ManualResetEvent(false);
+            protected override void ProcessLogEntryAsync(TLogEntry ALogEntry) { Entry = ALogEntry; Done.Set(); }
+        }
+
+        [Fact]
+        public void G1_AsyncActionProcessesTheEntry()
+        {
+            TAsyncProbe lapProbe = new TAsyncProbe();
+            TLogEntry leEntry = new TLogEntry_Internal("asynchron", TLogTypes.Info);
+            Assert.Null(lapProbe.ProcessLogEntry(leEntry));
+            Assert.True(lapProbe.Done.WaitOne(10000));
+            Assert.Same(leEntry, lapProbe.Entry);
+        }
+
+        [Fact]
+        public void G1_TextFile_FailedWriteKeepsTheEntries()
+        {
+            string lsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
+            Directory.CreateDirectory(lsFile);   // ein Ordner steht, wo die Datei hin soll
+            try
+            {
+                ILogServerDispatcher llLog = TCoLogServer.CreateTxtLogServer(lsFile, NewConfig());
+                llLog.AddLog(new TLogEntry_Internal("bleibt", TLogTypes.Info));
+                Assert.Equal(0, llLog.UpdateLogDaten());
+                Directory.Delete(lsFile);
+                Assert.NotEqual(0, llLog.UpdateLogDaten());
+                Assert.Contains("bleibt", File.ReadAllText(lsFile));
+            }
+            finally
+            {
+                if (Directory.Exists(lsFile))
+                    Directory.Delete(lsFile);
+                File.Delete(lsFile);
+            }
         }
 
         [Fact]

@@ -66,6 +66,7 @@ namespace nsXMLLogServer.nsLogActions {
         }
 
         public sealed override TLogEntry[] ProcessLogEntry(TLogEntry ALogEntry) {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate { ProcessLogEntryAsync(ALogEntry); });
             return null;
         }
         #endregion

@@ -491,10 +491,11 @@ namespace nsXMLLogServer.nsLogServer {
         }
 
         private void InternOnLogEvent(TLogEntry ALogEntry) {
-            if (OnLog == null) {
+            TOnLog m_oOnLog = OnLog;
+            if (m_oOnLog == null) {
                 return;
             }
-            OnLog(this, ALogEntry);
+            m_oOnLog(this, ALogEntry);
         }
 
         #endregion
@@ -661,6 +662,7 @@ namespace nsXMLLogServer.nsLogServer {
         ///</summary>
         public int UpdateLogDatenIntern() {
             TLogEntry[] m_LogEntrys = null;
+            int m_iCount = 0;
             lock (this) {
                 if (_IsClosed) {
                     throw new ObjectDisposedException("LogServer", "Der LogServer ist geschlossen");
@@ -672,25 +674,33 @@ namespace nsXMLLogServer.nsLogServer {
                 //werden und trotzdem warten die Einträge auf 
                 //Verarbeitung.
                 m_LogEntrys = this.GetAllEntriesToWriteLogFile();
+                if (this._lcLogConfig.UpdateAndClearLog) {
+                    //löschen
+                    this.ClearLog();
+                }
             }//lock(this)
             try {
                 //nur Einträge mit eingestellten LogTyp werden aktualisiert
                 //das ist bei Dump-Files nicht so...
                 if (this._lstLogServerType == TLogServerType.lstXML) {
                     #region Xml-File
-                    return this.UpdateXMLFile(m_LogEntrys);
+                    return m_iCount = this.UpdateXMLFile(m_LogEntrys);
                     #endregion
                 } else if (this._lstLogServerType == TLogServerType.lstText) {
                     #region Text-File
-                    return this.UpdateTxtFile(m_LogEntrys);
+                    return m_iCount = this.UpdateTxtFile(m_LogEntrys);
                     #endregion
                 } else {
                     return 0;
                 }
             } finally {
-                if (this._lcLogConfig.UpdateAndClearLog) {
-                    //löschen
-                    this.ClearLog();
+                if (this._lcLogConfig.UpdateAndClearLog && this._lstLogServerType != TLogServerType.lstMem && m_iCount < m_LogEntrys.Length) {
+                    //nicht geschriebene Einträge warten wieder im LogPool
+                    lock (this) {
+                        foreach (TLogEntry m_oLogEntry in m_LogEntrys) {
+                            this._lpLogPool.Add(m_oLogEntry);
+                        }
+                    }
                 }
             }
         }	//UpdateLogDatenIntern
