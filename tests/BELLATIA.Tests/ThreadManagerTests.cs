@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Threading.Tasks;
 using nsBELLATIA.nsThreadManager;
 using Xunit;
 
@@ -67,8 +66,11 @@ namespace nsBELLATIA.nsTests
             lwiQueued.Abort();
             Assert.Equal(TThreadManagerWorkitemState.tmwsCancel, lwiQueued.State);
             // waiting for a cancelled item ends at once, with or without a timeout
-            Task<bool> ltWait = Task.Run(() => lwiQueued.WaitForResult());
-            Assert.True(ltWait.Wait(10000) && ltWait.Result);
+            bool lbWaited = false;
+            Thread lthWaiter = new Thread(delegate() { lbWaited = lwiQueued.WaitForResult(); });
+            lthWaiter.IsBackground = true;
+            lthWaiter.Start();
+            Assert.True(lthWaiter.Join(10000) && lbWaited);
             Assert.True(lwiQueued.WaitForResult(5000));
             // and so does waiting for a running item that was aborted
             lwiBlockers[0].Abort();
