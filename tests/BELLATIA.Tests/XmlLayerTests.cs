@@ -78,6 +78,16 @@ namespace nsBELLATIA.nsTests
         }
 
         [Fact]
+        public void X1_CloneAndImportWithoutTarget_AppendUnderTheRoot()
+        {
+            ILogServerDispatcher llLog = NewLog();
+            IXMLDoc ldDoc = TXMLManager.LoadStream(llLog, "<Root><A/></Root>");
+            Assert.True(ldDoc.Write.CloneNode(ldDoc.Read.GetNode(null, "A"), null, true));
+            Assert.True(ldDoc.Write.ImportNode(TXMLManager.LoadStream(llLog, "<B/>").Read.GetNode(null, ""), null, true));
+            Assert.Equal("<A /><A /><B />", ldDoc.Read.GetNodeXml(null, ""));
+        }
+
+        [Fact]
         public void X1_ErrorsGoToTheLogNotToTheCaller()
         {
             ILogServerDispatcher llLog = NewLog();
@@ -162,6 +172,11 @@ namespace nsBELLATIA.nsTests
             Assert.True(lsmManager.ValidateXMLDocument(TXMLManager.LoadStream(llLog, "<Root xmlns=\"urn:test\"><N>5</N></Root>"), out lsNamespace));
             Assert.Equal("urn:test", lsNamespace);
             Assert.True(lsmManager.ValidateXMLDocument("<?xml version=\"1.0\" encoding=\"utf-8\"?><Root xmlns=\"urn:test\"><N>7</N></Root>", out lsNamespace));
+            // der Namespace des Wurzelelements, nicht der des letzten Elements
+            Assert.True(lsmManager.AddSchema(TXMLManager.LoadSchemaStream(llLog, ToStream("<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"urn:a\">"
+                + "<xs:element name=\"R\"><xs:complexType><xs:sequence><xs:any processContents=\"skip\"/></xs:sequence></xs:complexType></xs:element></xs:schema>"))));
+            Assert.True(lsmManager.ValidateXMLDocument("<R xmlns=\"urn:a\"><X xmlns=\"urn:b\"/></R>", out lsNamespace));
+            Assert.Equal("urn:a", lsNamespace);
             Assert.Equal(0, llLog.GetLogFailureCounter());
 
             Assert.False(lsmManager.ValidateXMLDocument("<Root xmlns=\"urn:test\"><N>fünf</N></Root>", out lsNamespace));

@@ -179,7 +179,7 @@ namespace nsXMLLayer
 			{
 				XmlLinkedNode xSourceNode = ((IXMLNodeInternal)ASourceNode).OriginalXmlNode;
 				if(ATargetNode == null)
-					_XmlDoc.AppendChild(xSourceNode.CloneNode(AWithChildNodes));
+					((XmlNode)_XmlDoc.DocumentElement ?? _XmlDoc).AppendChild(xSourceNode.CloneNode(AWithChildNodes));
 				else
 				{
 					XmlLinkedNode xTargetNode = ((IXMLNodeInternal)ATargetNode).OriginalXmlNode;
@@ -206,7 +206,7 @@ namespace nsXMLLayer
 			{
 				XmlLinkedNode xSourceNode = ((IXMLNodeInternal)ASourceNode).OriginalXmlNode;
 				if(ATargetNode == null)
-					_XmlDoc.AppendChild(_XmlDoc.ImportNode(xSourceNode, AWithChildNodes));
+					((XmlNode)_XmlDoc.DocumentElement ?? _XmlDoc).AppendChild(_XmlDoc.ImportNode(xSourceNode, AWithChildNodes));
 				else
 				{
 					XmlLinkedNode xTargetNode = ((IXMLNodeInternal)ATargetNode).OriginalXmlNode;
@@ -589,7 +589,7 @@ namespace nsXMLLayer
 			{
 				while(newValidationReader.Read())
 				{
-					if(newValidationReader.IsStartElement())
+					if(newValidationReader.IsStartElement() && (newValidationReader.Depth == 0))
 						lNamespace = newValidationReader.NamespaceURI;
 				}
 				return lNamespace;

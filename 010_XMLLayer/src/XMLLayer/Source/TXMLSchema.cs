@@ -1,5 +1,4 @@
 using System.IO;
-using System.Net;
 using System.Xml;
 using System.Xml.Schema;
 using nsXMLLayer.nsTypes;
@@ -67,7 +66,6 @@ namespace nsXMLLayer
           {
             Resolver = new TXMLLayerUriResolver(ABaseUri + @"\");
           }
-          Resolver.Credentials = CredentialCache.DefaultCredentials;
           XmlTextReader SchemaReader = new XmlTextReader(AStream);
           SchemaReader.DtdProcessing = DtdProcessing.Parse;
           SchemaReader.XmlResolver = null;
@@ -105,7 +103,6 @@ namespace nsXMLLayer
           {
             Resolver = ABaseUri;
           }
-          Resolver.Credentials = CredentialCache.DefaultCredentials;
           XmlTextReader SchemaReader = new XmlTextReader(AStream);
           SchemaReader.DtdProcessing = DtdProcessing.Parse;
           SchemaReader.XmlResolver = null;

@@ -72,8 +72,7 @@ namespace nsXMLLayer
 
     public IEnumerator GetEnumerator()
     {
-      Reset();
-      return this;
+      return new TXMLXPathNodeList(_XmlXPathNodeIteratorInit, _LogCall);
     }
 
     public int Count

@@ -64,8 +64,7 @@ namespace nsXMLLayer
 
     public System.Collections.IEnumerator GetEnumerator()
     {
-      Reset();
-      return this;
+      return new TXMLNodeList(_XmlNodeList, _LogCall);
     }
 
     public int Count

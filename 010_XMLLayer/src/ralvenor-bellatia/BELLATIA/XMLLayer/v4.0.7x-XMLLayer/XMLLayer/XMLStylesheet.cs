@@ -53,7 +53,6 @@ namespace nsXMLLayer
         try
         {
                     XmlResolver XResolver = new XmlUrlResolver();
-                    XResolver.Credentials = System.Net.CredentialCache.DefaultCredentials;
                     XsltSettings XSettings = new XsltSettings();
                     XSettings.EnableDocumentFunction = true;
                     XSettings.EnableScript = true;
@@ -92,7 +91,6 @@ namespace nsXMLLayer
                       XResolver = new TXMLLayerUriResolver(ABaseUri+"\\");
                     }
 
-                    XResolver.Credentials = System.Net.CredentialCache.DefaultCredentials;
                     XmlTextReader Xtr = new XmlTextReader(AStream);
                     Xtr.XmlResolver = null;
                     XsltSettings XSettings = new XsltSettings();
@@ -133,7 +131,6 @@ namespace nsXMLLayer
                       XResolver = ABaseUri;
                     }
 
-                    XResolver.Credentials = System.Net.CredentialCache.DefaultCredentials;
                     XmlTextReader Xtr = new XmlTextReader(AStream);
                     Xtr.XmlResolver = null;
                     XsltSettings XSettings = new XsltSettings();
@@ -222,7 +219,7 @@ namespace nsXMLLayer
 
         try
         {
-            AResultStream.Seek(0, SeekOrigin.Begin);
+            AResultStream.SetLength(0);
             _xslTrans.Transform(xpn, CreateXsltArguments(AExtensions, AStylesheetArgumente), AResultStream);
             if(AResultStream.Length == 0)
             {
