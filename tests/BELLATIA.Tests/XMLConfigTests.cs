@@ -37,6 +37,26 @@ namespace nsBELLATIA.nsTests
         }
 
         [Fact]
+        public void X5_DoubleWrittenUnderOneRegionalSettingReadsTheSameUnderAnother()
+        {
+            System.Globalization.CultureInfo lciCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                TXMLConfig lxcConfig = new TXMLConfig();
+                lxcConfig.AddSectionValue("S", "Factor", 0.5);
+                lxcConfig.AddSectionValue("S", "Alt", "0,25");                  // ältere Datei im deutschen Format
+                Assert.Equal(0.25, lxcConfig.GetSectionValue("S", "Alt", 0.0));
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                Assert.Equal(0.5, lxcConfig.GetSectionValue("S", "Factor", 0.0));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = lciCulture;
+            }
+        }
+
+        [Fact]
         public void X5_MissingEntries_ThrowOrGiveDefault()
         {
             TXMLConfig lxcStrict = new TXMLConfig();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -187,7 +188,7 @@ namespace nsXMLLayer.nsConfig {
         ///     Wert der Konfigurationsvariable
         /// </param>
         public void AddSectionValue(string ASectionName, string ASectionKey, double ASectionValue) {
-            AddSectionValue(ASectionName, ASectionKey, ASectionValue.ToString());
+            AddSectionValue(ASectionName, ASectionKey, ASectionValue.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -432,10 +433,14 @@ namespace nsXMLLayer.nsConfig {
         /// </returns>
         public double GetSectionValue(string ASectionName, string ASectionKey, double ASectionDefault) {
             String lsValue = GetSectionValue(ASectionName, ASectionKey, ASectionDefault.ToString());
+            double ldValue;
 
             try {
-                return double.Parse(lsValue);
+                // kulturunabhängig geschrieben; ältere Dateien stehen im Zahlenformat der lokalen Ländereinstellung
+                return double.TryParse(lsValue, NumberStyles.Float, CultureInfo.InvariantCulture, out ldValue) ? ldValue : double.Parse(lsValue);
             } catch (FormatException) {
+                return ASectionDefault;
+            } catch (OverflowException) {
                 return ASectionDefault;
             }
         }
@@ -462,6 +467,8 @@ namespace nsXMLLayer.nsConfig {
                 return int.Parse(lsValue);
             } catch (FormatException) {
                 return ASectionDefault;
+            } catch (OverflowException) {
+                return ASectionDefault;
             }
         }
 
@@ -486,6 +493,8 @@ namespace nsXMLLayer.nsConfig {
             try {
                 return long.Parse(lsValue);
             } catch (FormatException) {
+                return ASectionDefault;
+            } catch (OverflowException) {
                 return ASectionDefault;
             }
         }
