@@ -7,7 +7,6 @@ namespace nsXMLLogServer.nsLogActions {
     using nsXMLLogServer.nsLogEntrys;
     using nsXMLLogServer.nsLogServer;
     using nsXMLLogServer.nsTypes;
-    using NETWORKLIST_HEADER = System.UInt32;
 
     #region TLogActions
 

@@ -15,7 +15,6 @@ namespace nsXMLLogServer.nsLogServer {
     using nsXMLLogServer.nsLogActions;
     using nsXMLLogServer.nsLogEntrys;
     using nsXMLLogServer.nsTypes;
-    using NETWORKLIST_HEADER = System.UInt32;
 
     #region TLogServer
     internal class TLogServer : ILogServer, ILog {
@@ -280,15 +279,15 @@ namespace nsXMLLogServer.nsLogServer {
 
         private bool GetEntryDateAndTimeFromEntryNode(IXMLDocRead AXMLDocRead, IXMLNode AEntryNode, out string AEntryDate, out string AEntryTime) {
             AEntryDate = string.Empty; AEntryTime = string.Empty;
-            if (AXMLDocRead.IsNodeAvailable(AEntryNode, "TLogEntry") == false)
+            if (AXMLDocRead.IsNodeAvailable(AEntryNode, TLogEntry.cELE_CLASS_TLOGENTRY) == false)
                 return false;
-            IXMLNode m_oXMLNode = AXMLDocRead.GetNode(AEntryNode, "TLogEntry");
-            if (AXMLDocRead.IsAttributeAvailable(m_oXMLNode, "", "Date") == false)
+            IXMLNode m_oXMLNode = AXMLDocRead.GetNode(AEntryNode, TLogEntry.cELE_CLASS_TLOGENTRY);
+            if (AXMLDocRead.IsAttributeAvailable(m_oXMLNode, "", TLogEntry.cATT_LOGENTRY_DATE) == false)
                 return false;
-            if (AXMLDocRead.IsAttributeAvailable(m_oXMLNode, "", "Time") == false)
+            if (AXMLDocRead.IsAttributeAvailable(m_oXMLNode, "", TLogEntry.cATT_LOGENTRY_TIME) == false)
                 return false;
-            AEntryDate = AXMLDocRead.GetAttributeValue(m_oXMLNode, "", "Date");
-            AEntryTime = AXMLDocRead.GetAttributeValue(m_oXMLNode, "", "Time");
+            AEntryDate = AXMLDocRead.GetAttributeValue(m_oXMLNode, "", TLogEntry.cATT_LOGENTRY_DATE);
+            AEntryTime = AXMLDocRead.GetAttributeValue(m_oXMLNode, "", TLogEntry.cATT_LOGENTRY_TIME);
             return true;
         }
 
@@ -486,7 +485,7 @@ namespace nsXMLLogServer.nsLogServer {
                 m_oDateTime.Year + "_" + m_oDateTime.Month + "_" +
                 m_oDateTime.Day + "-" + m_oDateTime.Hour + "_" +
                 m_oDateTime.Minute + "_" + m_oDateTime.Second + "_" +
-                m_oDateTime.Millisecond + "." + "dmp";
+                m_oDateTime.Millisecond + "." + cDUMPFILE_NAME_EXTENSION;
             return new FileInfo(m_tmpFileNamePath);
         }
 
