@@ -1,5 +1,4 @@
 using System;
-using Microsoft.Win32;
 using System.Windows.Forms;
 using System.Drawing;
 
@@ -268,7 +267,7 @@ namespace nsBELLATIA.nsActivation.nsForms
 			this.dlgOpen.Filter = "Freigabeantwort-Datei|*.xsfreigabe";
 			this.dlgOpen.Title = "Freigabeantwort-Datei";
 			// 
-			// TFreigabe_3_2_2
+			// TActivation_3_2_2
 			// 
 			this.AcceptButton = this.bWeiter;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
@@ -281,7 +280,7 @@ namespace nsBELLATIA.nsActivation.nsForms
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
-			this.Name = "TFreigabe_3_2_2";
+			this.Name = "TActivation_3_2_2";
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Assistent zur Produktfreigabe";
