@@ -28,7 +28,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
 
         public THeaderInfo(ILog ALog) 
         {
-            if ((object)ALog == null) {
+            if (ALog == null) {
                 throw new ArgumentNullException("ALog", "ALog darf nicht null sein");
             }
             _log = ALog;

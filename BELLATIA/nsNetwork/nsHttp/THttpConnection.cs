@@ -20,7 +20,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
   {
     private const int  NETWORKSTREAM_READBUFFER_SIZE = 1024;
     private          bool     _bKeepAlive             = false;
-    private          int      _iKeepAliveTimeout      = 300;
+    private          int      _iKeepAliveTimeout      = THttpRequestInfo.KEEPALIVE_TIMEOUT;
 
     public THttpConnection(ILog ALog, Socket ASocketClient)
       : base(ALog, ASocketClient)
@@ -107,13 +107,13 @@ namespace nsBELLATIA.nsNetwork.nsHttp
             if (WaitForRequestBytes() <= 0)
             {
               _log.AddLog(new TLogEntry_Internal("Server WaitForPostData-Timeout von [10] Sekunden wurde überschritten, Verbindung wird getrennt", TLogTypes.Error));
-              throw new SocketException(10053);
+              throw new SocketException((int)SocketError.ConnectionAborted);
             }
 
             if ((DateTime.Now - dtStart).TotalSeconds > 600)
             {
               _log.AddLog(new TLogEntry_Internal("Server WaitForPostRead-Timeout von [600] Sekunden wurde überschritten, Verbindung wird getrennt", TLogTypes.Error));
-              throw new SocketException(10053);
+              throw new SocketException((int)SocketError.ConnectionAborted);
             }
             Thread.Sleep(1);
           }
@@ -154,7 +154,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
             if ((DateTime.Now - dtStart).TotalSeconds > 30)
             {
               _log.AddLog(new TLogEntry_Internal("Server WaitForRead-Timeout von [30] Sekunden wurde überschritten, Verbindung wird getrennt", TLogTypes.Error));
-              throw new SocketException(10053);
+              throw new SocketException((int)SocketError.ConnectionAborted);
             }
             Thread.Sleep(1);
           }
@@ -189,7 +189,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
           if ((DateTime.Now - dtStart).TotalSeconds > 30)
           {
             _log.AddLog(new TLogEntry_Internal("Server Read-Timeout von [30] Sekunden wurde überschritten, Verbindung wird getrennt", TLogTypes.Error));
-            throw new SocketException(10053);
+            throw new SocketException((int)SocketError.ConnectionAborted);
           }
         }
       }
@@ -258,7 +258,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
     private void WriteResponseHeaderHeadLine(StreamWriter AStreamWriter, THttpResponseInfo AResponseBuilder)
     {
       if (AResponseBuilder.ResponseText == null)
-        AStreamWriter.WriteLine(AResponseBuilder.HTTPVersion + " " + 500 + " Interner Server-Fehler");
+        AStreamWriter.WriteLine(AResponseBuilder.HTTPVersion + " " + THttpResponseInfo.HTTP_RSCODE_INTERNALSERVERERROR + " Interner Server-Fehler");
       else
         AStreamWriter.WriteLine(AResponseBuilder.HTTPVersion + " " + AResponseBuilder.ResponseCode + " " +
                                 AResponseBuilder.ResponseText);
@@ -371,7 +371,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
           throw (E);
 
         _log.AddLog(new TLogEntry_Internal("Fehler [{0}] beim bearbeiten des Requests", TLogTypes.Error, E.ToString()));
-        AResponse.ResponseCode = 400;
+        AResponse.ResponseCode = THttpResponseInfo.HTTP_RSCODE_BADREQUEST;
       }
 
       return false;
@@ -394,7 +394,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
 
         _log.AddLog(new TLogEntry_Internal("Fehler [{0}] beim bearbeiten des Requests", TLogTypes.Error, E.ToString()));
 
-        AResponse.ResponseCode = 500;
+        AResponse.ResponseCode = THttpResponseInfo.HTTP_RSCODE_INTERNALSERVERERROR;
       }
 
       return false;
@@ -404,7 +404,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
     {
       try
       {
-        if (AResponse.ResponseCode == 200)
+        if (AResponse.ResponseCode == THttpResponseInfo.HTTP_RSCODE_OK)
         {
           WriteResponseHeader(AResponse, false);
           WriteResponseContent(AResponse);
@@ -449,7 +449,7 @@ namespace nsBELLATIA.nsNetwork.nsHttp
 
         // Request ausführen
         //-----------------------------------
-        AResponse.ResponseCode = 200;
+        AResponse.ResponseCode = THttpResponseInfo.HTTP_RSCODE_OK;
         if (!ProcessExecute(ARequest, AResponse))
         {
           _log.AddLog(new TLogEntry_Internal("Fehler beim ausführen des Requests", TLogTypes.Error));

@@ -16,12 +16,12 @@ namespace nsBELLATIA.nsNetwork.nsTcp
         //[PUBLIC] Constructor / Destructor
         public TConnectionFactory(ILog ALogServer, Type ATcpConnectionTyp)
         {
-            if ((object)ALogServer == null)
+            if (ALogServer == null)
             {
                 throw new ArgumentNullException("ALogServer", "ALogServer darf nicht null sein");
             }
 
-            if ((object)ATcpConnectionTyp == null)
+            if (ATcpConnectionTyp == null)
             {
                 throw new ArgumentNullException("ATcpConnectionTyp", "ATcpConnectionTyp darf nicht null sein");
             }

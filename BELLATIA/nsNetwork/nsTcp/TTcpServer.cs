@@ -131,7 +131,7 @@ namespace nsBELLATIA.nsNetwork.nsTcp
         //[PUBLIC] Constructor / Destructor
         public TTcpServer(ILogServer ALogServer)
         {
-            if ((object)ALogServer == null)
+            if (ALogServer == null)
             {
                 throw new ArgumentNullException("ALogServer", "ALogServer darf nicht null sein");
             }

@@ -28,7 +28,7 @@ namespace nsBELLATIA.nsNetwork.nsTcp
             catch (SocketException ex) {
                 TLogTypes lt = TLogTypes.WARNING;
 
-                if (ex.ErrorCode == 10053) lt = TLogTypes.INFO;
+                if (ex.ErrorCode == (int)SocketError.ConnectionAborted) lt = TLogTypes.INFO;
 
                 _lsLogServer.AddLog(new TLogEntry_Internal("Socket-Meldung [{0}] und Socket-ErrorCode [{1}] ",
                                             lt,
@@ -45,7 +45,7 @@ namespace nsBELLATIA.nsNetwork.nsTcp
         //[PUBLIC] Constructor / Destructor
         public TThreadManager(ILog ALogServer, TConnectionFactory AConnectionFactory)
         {
-            if ((object)ALogServer == null)
+            if (ALogServer == null)
             {
                 throw new ArgumentNullException("ALogServer", "ALogServer darf nicht null sein");
             }
