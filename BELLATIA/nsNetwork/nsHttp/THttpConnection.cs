@@ -50,9 +50,9 @@ namespace nsBELLATIA.nsNetwork.nsHttp
       // Die verbliebenden Daten auf Params und Anchor aufsplitten
       //----------------------------------------------------------
       string     sCalledURL = TStringParser.ExtractNextValue(ref sRemainingCommand, "?");
-      string     sAnchor = TStringParser.ExtractNextValue(ref sRemainingCommand, "#");
+      string     sParams = TStringParser.ExtractNextValue(ref sRemainingCommand, "#");
 
-      ARequestBuilder.SetRequestLine(sRequestLine_Copy, sCommand, sCalledURL, sAnchor, sHTTPVersion);
+      ARequestBuilder.SetRequestLine(sRequestLine_Copy, sCommand, sCalledURL, sParams, sHTTPVersion);
     }
 
     private void ReadRequestHeader(StreamReader AStreamReader, THttpRequestBuilder ARequestBuilder)
