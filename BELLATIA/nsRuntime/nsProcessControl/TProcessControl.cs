@@ -68,7 +68,6 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
     }
 
     private Process GetProcess(FileInfo AFileInfo) {
-      Process pProcess;
       Process[] pProcessList;
       string sFileName;
       int iOffset;
@@ -80,8 +79,7 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
         foreach (Process pItem in pProcessList) {
           try {
             if ((pItem != null) && (pItem.MainModule != null) && (pItem.MainModule.FileName.ToUpper() == AFileInfo.FullName.ToUpper())) {
-              pProcess = pItem;
-              return pProcess;
+              return pItem;
             }
           }
           catch (Exception) { } // main module not readable: not the searched process, go on with the next one

@@ -17,8 +17,7 @@ namespace nsBELLATIA.nsRuntime.nsProcessControl {
       bool bRetValue;
       try {
         _pInfo.Refresh();
-        TimeSpan tsUserProcessorTime = _pInfo.UserProcessorTime;
-        iTicks1 = tsUserProcessorTime.TotalMilliseconds;
+        iTicks1 = _pInfo.UserProcessorTime.TotalMilliseconds;
         Thread.Sleep(100);
         _pInfo.Refresh();
         iTicks2 = _pInfo.UserProcessorTime.TotalMilliseconds;
