@@ -102,10 +102,10 @@ namespace nsBELLATIA.nsSoftwareFactory.nsCSharp
 		/// <summary>
 		/// Writes a line
 		/// </summary>
-		/// <param name="APropertyLevel">Level of the 'get'/'set'</param>
+		/// <param name="ALevel">Level of the line within the method</param>
 		/// <param name="ALine">Content of the line</param>
-		public void WriteMethod(int APropertyLevel, String ALine) {
-			_mwWriter.WriteLine(3+APropertyLevel, ALine);
+		public void WriteMethod(int ALevel, String ALine) {
+			_mwWriter.WriteLine(3+ALevel, ALine);
 		}
 	}
 
@@ -120,8 +120,8 @@ namespace nsBELLATIA.nsSoftwareFactory.nsCSharp
 		/// </summary>
 		/// <param name="AFileName">Path to the module</param>
 		public TModulWriter(String AFileName) {
-			System.IO.FileStream fsDateiEinleser=new System.IO.FileStream(AFileName, System.IO.FileMode.Create);
-			_swModul=new System.IO.StreamWriter(fsDateiEinleser);
+			System.IO.FileStream fsModulDatei=new System.IO.FileStream(AFileName, System.IO.FileMode.Create);
+			_swModul=new System.IO.StreamWriter(fsModulDatei);
 			_swModul.AutoFlush=true;
 		}
 
