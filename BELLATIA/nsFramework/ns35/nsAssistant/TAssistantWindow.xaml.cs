@@ -407,7 +407,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
                 twWindow.SetOrUpdateSharedData<TypeResultData>(RESULT_KEY, default(TypeResultData));
 
                 bool? bReturnValue = twWindow.ShowDialog();
-                return new TAssistantResult<TypeResultData>(bReturnValue.GetValueOrDefault() && bReturnValue.HasValue, (TypeResultData) twWindow.GetSharedData<TypeResultData>(RESULT_KEY));
+                return new TAssistantResult<TypeResultData>(bReturnValue.GetValueOrDefault() && bReturnValue.HasValue, twWindow.GetSharedData<TypeResultData>(RESULT_KEY));
 
              }
              catch (Exception ex)
