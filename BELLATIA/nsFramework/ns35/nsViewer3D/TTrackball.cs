@@ -57,15 +57,15 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
                 return;
             }
 
-            FrameworkElement frthElement = AIMouseArgs.Source as FrameworkElement;
-            if (frthElement == null)
+            FrameworkElement feElement = AIMouseArgs.Source as FrameworkElement;
+            if (feElement == null)
             {
                 return;
             }
 
-            Mouse.Capture(frthElement, CaptureMode.Element);
+            Mouse.Capture(feElement, CaptureMode.Element);
 
-            _pPreviousPosition2D = AIMouseArgs.GetPosition(frthElement);
+            _pPreviousPosition2D = AIMouseArgs.GetPosition(feElement);
         }
         protected override void OnMouseMove(Viewport3D AIViewSource, MouseEventArgs AIMouseArgs)
         {
@@ -82,8 +82,8 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
                 return;
             }
 
-            FrameworkElement frthElement = AIMouseArgs.Source as FrameworkElement;
-            if (frthElement == null)
+            FrameworkElement feElement = AIMouseArgs.Source as FrameworkElement;
+            if (feElement == null)
             {
                 return;
             }
@@ -93,9 +93,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
                 return;
             }
 
-            Point pCurrentPosition = AIMouseArgs.GetPosition(frthElement);
+            Point pCurrentPosition = AIMouseArgs.GetPosition(feElement);
 
-            Track(frthElement.ActualWidth, frthElement.ActualHeight, pCurrentPosition);
+            Track(feElement.ActualWidth, feElement.ActualHeight, pCurrentPosition);
 
             _pPreviousPosition2D = pCurrentPosition;
         }
@@ -108,13 +108,13 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
                 throw new ArgumentNullException("AIMouseArgs");
             }
 
-            FrameworkElement frthElement = AIMouseArgs.Source as FrameworkElement;
-            if (frthElement == null)
+            FrameworkElement feElement = AIMouseArgs.Source as FrameworkElement;
+            if (feElement == null)
             {
                 return;
             }
 
-            Mouse.Capture(frthElement, CaptureMode.None);
+            Mouse.Capture(feElement, CaptureMode.None);
         }
 
         #endregion

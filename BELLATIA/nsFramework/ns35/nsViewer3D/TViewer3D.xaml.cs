@@ -82,9 +82,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsViewer3D
         directionalLight.Color = Colors.White;
         directionalLight.Direction = _camera.LookDirection;
 
-        ModelVisual3D modelVisual2 = new ModelVisual3D();
-        modelVisual2.Content = directionalLight;
-        _vViewport.Children.Add(modelVisual2);
+        ModelVisual3D lightVisual = new ModelVisual3D();
+        lightVisual.Content = directionalLight;
+        _vViewport.Children.Add(lightVisual);
       }
       catch (Exception ex)
       {
