@@ -247,11 +247,11 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
 
             foreach (TAssistantStepConfig asc in AISteps)
             {
-                String tmp = GetStepNumber(AIConfig, asc.GetSubSteps());
+                String subStepNumber = GetStepNumber(AIConfig, asc.GetSubSteps());
 
-                if (!String.IsNullOrEmpty(tmp))
+                if (!String.IsNullOrEmpty(subStepNumber))
                 {
-                    return (AISteps.IndexOf(asc) + 1).ToString() + "." + tmp;
+                    return (AISteps.IndexOf(asc) + 1).ToString() + "." + subStepNumber;
                 }
             }
 
@@ -434,9 +434,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
 
                 return result.DialogResult;
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                e1.HandleException(TAssistantWindowRES.Exception_PolicyName);
+                ex.HandleException(TAssistantWindowRES.Exception_PolicyName);
             }
 
             return false;
@@ -572,7 +572,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
 
                 _lExecutedSteps.Add(_ascCurrentConfig);
 
-                TAssistantStepConfig tmp = null;
+                TAssistantStepConfig nextStep = null;
 
                 if (_scCurrentControl.HasSubStep())
                 {
@@ -580,19 +580,19 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
 
                     _ascCurrentConfig.SetSubSteps(subSteps);
 
-                    tmp = subSteps[0];
+                    nextStep = subSteps[0];
                 }
                 else
                 {
-                    tmp = GetNextStep(_ascCurrentConfig);
+                    nextStep = GetNextStep(_ascCurrentConfig);
                 }
 
-                if (tmp == null)
+                if (nextStep == null)
                 {
                     return;
                 }
 
-                ShowStepControl(tmp, _ascCurrentConfig.UserControl);
+                ShowStepControl(nextStep, _ascCurrentConfig.UserControl);
 
                 BuildListView();
             }
@@ -668,7 +668,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
         /// </summary>
         public TypeData GetSharedData<TypeData>(String AIKey)
         {
-            TypeData AIData;
+            TypeData lData;
 
             lock(_dataExchangeTable)
             {
@@ -679,7 +679,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
 
                 try
                 {
-                    AIData = (TypeData)_dataExchangeTable[AIKey];
+                    lData = (TypeData)_dataExchangeTable[AIKey];
                 }
                 catch(InvalidCastException ex)
                 {
@@ -687,7 +687,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsAssistant
                 }
             }
 
-            return AIData;
+            return lData;
         }
         #endregion Service
 
