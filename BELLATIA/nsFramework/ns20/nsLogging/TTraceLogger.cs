@@ -3,7 +3,7 @@ using System.Diagnostics;
 namespace nsBELLATIA.nsFramework.ns20.nsLogging
 {
 	/// <summary>
-	/// Hӑlt die Nachricht als einen Trace fest. Dabei werden die Messages design-
+	/// Hält die Nachricht als einen Trace fest. Dabei werden die Messages design-
 	/// time gesammelt und ohne weitere Konfiguration ausgegeben.
 	/// </summary>
 	public class TTraceLogger : ILogger
