@@ -293,7 +293,6 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
         {
             get 
             {
-                long iRes = -1;
                 try
                 {
                     if (_pProcess == null)
@@ -310,7 +309,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
                 catch(Exception) 
                 { 
                 }
-                return iRes; 
+                return -1; 
             }
         }
 
@@ -319,7 +318,6 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
         {
             get
             {
-                long iRes = -1;
                 try
                 {
                     if (_pProcess == null)
@@ -335,7 +333,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
                 catch (Exception) 
                 { 
                 }
-                return iRes; 
+                return -1; 
             }
         }
 

@@ -27,9 +27,7 @@ namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
             try
             {
                 _pInfo.Refresh();
-                TimeSpan lrtsTime1 = _pInfo.UserProcessorTime;
-
-                var ldTime1 = lrtsTime1.TotalMilliseconds;
+                var ldTime1 = _pInfo.UserProcessorTime.TotalMilliseconds;
                 Thread.Sleep(100);
 
                 _pInfo.Refresh();
