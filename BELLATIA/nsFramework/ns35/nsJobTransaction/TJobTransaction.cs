@@ -20,7 +20,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
 
     private List<TJobBase>                              _listJobs;
     private bool                                        _isExecuting;
-    private System.Threading.Thread                     _treadContext;
+    private System.Threading.Thread                     _threadContext;
 
     #endregion private fields
 
@@ -52,7 +52,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     internal TJobTransaction()
     {
       _listJobs = new List<TJobBase>();
-      _treadContext = Thread.CurrentThread;
+      _threadContext = Thread.CurrentThread;
     }
 
 
@@ -160,7 +160,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     {
       get
       {
-        return _treadContext;
+        return _threadContext;
       }
     }
 

@@ -80,7 +80,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// </summary>
     /// <param name="AIThread">The thread to test.</param>
     /// <returns>True if the thread has a job transaction.</returns>
-    private bool ExitsThreadJobTransaction(Thread AIThread)
+    private bool ExistsThreadJobTransaction(Thread AIThread)
     {
       lock (_dictThreadTransactions)
       {
@@ -111,7 +111,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// <param name="AITransaction">The transaction to commit.</param>
     private void CommitJobTransactionInternal(TJobTransaction AITransaction)
     {
-      if (!ExitsThreadJobTransaction(AITransaction.ThreadContext))
+      if (!ExistsThreadJobTransaction(AITransaction.ThreadContext))
       {
         throw new InvalidOperationException(TJobTransactionContextRES.Exception_CommitInvalidTransaction);
       }
@@ -143,28 +143,28 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
 
       try
       {
-        Thread ICurrentThread = System.Threading.Thread.CurrentThread;
-        if (ICurrentThread == null)
+        Thread lCurrentThread = System.Threading.Thread.CurrentThread;
+        if (lCurrentThread == null)
         {
           throw new Exception(TJobTransactionContextRES.Exception_CurrentThreadNull);
         }
 
-        bool bCommitTransaction = (!ExitsThreadJobTransaction(ICurrentThread));
+        bool bCommitTransaction = (!ExistsThreadJobTransaction(lCurrentThread));
 
 
-        TJobTransaction ITransaction = GetJobTransactionInternal(ICurrentThread);
-        if (ITransaction == null)
+        TJobTransaction lTransaction = GetJobTransactionInternal(lCurrentThread);
+        if (lTransaction == null)
         {
           throw new Exception(TJobTransactionContextRES.Exception_TransactionIsNull);
         }
-        ITransaction.AddJob(AIJob);
+        lTransaction.AddJob(AIJob);
 
         if (!bCommitTransaction)
         {
           return;
         }
 
-        CommitJobTransactionInternal(ITransaction);
+        CommitJobTransactionInternal(lTransaction);
       }
       catch (Exception Ex)
       {
@@ -179,13 +179,13 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     /// <returns>Current thread job transaction.</returns>
     public TJobTransaction GetCurrentThreadJobTransaction()
     {
-      Thread ICurrentThread = System.Threading.Thread.CurrentThread;
-      if (ICurrentThread == null)
+      Thread lCurrentThread = System.Threading.Thread.CurrentThread;
+      if (lCurrentThread == null)
       {
         throw new Exception(TJobTransactionContextRES.Exception_CurrentThreadNull);
       }
 
-      return GetJobTransactionInternal(ICurrentThread);
+      return GetJobTransactionInternal(lCurrentThread);
     }
 
     /// <summary>
