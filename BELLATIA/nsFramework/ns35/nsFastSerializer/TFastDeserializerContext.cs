@@ -35,9 +35,9 @@ namespace nsBELLATIA.nsFramework.ns35.nsFastSerializer
                 {
                     callback(dictPostDeserializerCallbacks[callback], this);
                 }
-                catch (Exception windowProcessError)
+                catch (Exception callbackError)
                 {
-                    TExceptionPolicy.HandleException(windowProcessError, TFastDeserializerContextRES.Exception_PolicyName);
+                    TExceptionPolicy.HandleException(callbackError, TFastDeserializerContextRES.Exception_PolicyName);
                 }
             }
         }
