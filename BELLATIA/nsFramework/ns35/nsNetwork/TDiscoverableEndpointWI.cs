@@ -32,8 +32,8 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork
                 return;
             }
 
-            IPEndPoint ConstructedAwnser = new IPEndPoint(AISender.Address, AIRequest.CallBackPort);
-            this._answeringClient.Send<TypeResponse>(eventArgs.Response, ConstructedAwnser);
+            IPEndPoint constructedAnswer = new IPEndPoint(AISender.Address, AIRequest.CallBackPort);
+            this._answeringClient.Send<TypeResponse>(eventArgs.Response, constructedAnswer);
         }
 
         #region .OnEvents

@@ -68,8 +68,8 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork {
         public bool Broadcast(byte[] AIDatagram, int AIBroadcastRemotePort) {
             if (AIDatagram == null) throw new System.ArgumentNullException("AIDatagram");
             nsFramework.ns35.nsLogging.TLogger.Write(System.String.Format(nsNetwork.TUdpClientRES.Logger_Info_SendRequest, AIBroadcastRemotePort), System.Diagnostics.TraceEventType.Information);
-            System.Net.IPEndPoint mvLocalEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, AIBroadcastRemotePort);
-            return this.Send(AIDatagram, mvLocalEndPoint);
+            System.Net.IPEndPoint mvBroadcastEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, AIBroadcastRemotePort);
+            return this.Send(AIDatagram, mvBroadcastEndPoint);
         }
         
         /// <summary>

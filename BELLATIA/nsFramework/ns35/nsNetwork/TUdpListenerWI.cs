@@ -24,7 +24,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork
         /// returned ob cancelation angefordert wurde 
         /// </summary>
         /// <returns>cancelation angefordert</returns>
-        private bool IsCancelationPendging()
+        private bool IsCancelationPending()
         {
             lock (_oLock_This)
             {
@@ -56,7 +56,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork
 
             try
             {
-                while (!IsCancelationPendging())
+                while (!IsCancelationPending())
                 {
                     try
                     {
