@@ -42,8 +42,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
 		/// </returns>
 		public override string ToString()
 		{
-            string result = base.ToString() + " " + _name;
-            return result;
+            return base.ToString() + " " + _name;
 		}
 
 		#region Public properties

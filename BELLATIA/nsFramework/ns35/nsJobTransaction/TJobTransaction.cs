@@ -30,8 +30,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsJobTransaction
     [Conditional("DEBUG")]
     private void LogRefusedJob(TJobBase AIJob)
     {
-      string sMessage = string.Format(TJobTransactionRES.Logger_RefusedJobText, AIJob.ToString());
-      TLogger.Write(sMessage, TraceEventType.Warning);
+      TLogger.Write(string.Format(TJobTransactionRES.Logger_RefusedJobText, AIJob.ToString()), TraceEventType.Warning);
     }
 
     #endregion const

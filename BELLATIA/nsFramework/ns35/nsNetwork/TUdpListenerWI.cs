@@ -114,7 +114,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork
         {
             try
             {
-                TLogger.Write(string.Format(TUdpListenerWIRES.Logger_Info_Opened, _iListenPort)); ;
+                TLogger.Write(string.Format(TUdpListenerWIRES.Logger_Info_Opened, _iListenPort));
                 
                 _listener = new TUdpClient(_iListenPort);
                 
@@ -126,7 +126,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsNetwork
                 {
                     _listener.Close();
 
-                    TLogger.Write(string.Format(TUdpListenerWIRES.Logger_Info_Closed, _iListenPort)); ;
+                    TLogger.Write(string.Format(TUdpListenerWIRES.Logger_Info_Closed, _iListenPort));
                 }
             }
             catch (ThreadAbortException)

@@ -184,8 +184,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsThreading
 				}
 				_param = AIParam;
 				_thread = new Thread(new ThreadStart(OnThreadExecute));
-				string sThreadName = _threadName + " - " + _thread.ManagedThreadId.ToString();
-				_thread.Name = sThreadName;
+				_thread.Name = _threadName + " - " + _thread.ManagedThreadId.ToString();
 				_thread.Start();
 				_threadWorkingSignal.WaitOne();
 				_isStarted = true;
