@@ -11,10 +11,10 @@ namespace nsBELLATIA.nsFramework.ns35.nsExceptionHandling
     {
         private static void LogException(Exception AIExceptionToLog)
         {
-            // Tats√§chliche Policy-Behandlung w√§re deutlich aufwendiger
+            // Tatsächliche Policy-Behandlung wäre deutlich aufwendiger
 
             // Die Norm Trace im .Net Framework ist noch ein wenig lame
-            // keine Pr√ºfung auf "LoggingEnabled", oder Auswertung der TraceSwitches
+            // keine Prüfung auf "LoggingEnabled", oder Auswertung der TraceSwitches
             Trace.Write(AIExceptionToLog.ToString(), TraceEventType.Error.ToString());
         }
 
