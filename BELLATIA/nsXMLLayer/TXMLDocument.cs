@@ -53,8 +53,7 @@ namespace nsXMLLayer
 
     public IXMLDoc CloneDocument()
     {
-      TXMLDocument Document = null;
-      Document = new TXMLDocument(_LogCall);
+      TXMLDocument Document = new TXMLDocument(_LogCall);
       XmlElement RootElement = _XmlDocument.DocumentElement;
       if (RootElement != null)
       {
@@ -78,9 +77,9 @@ namespace nsXMLLayer
       {
         using (StringWriter StrWrite = new StringWriter(new System.Text.StringBuilder()))
         {
-          using (XmlTextWriter XmlList = new XmlTextWriter(StrWrite))
+          using (XmlTextWriter XmlWrite = new XmlTextWriter(StrWrite))
           {
-            _XmlDocument.Save(XmlList);
+            _XmlDocument.Save(XmlWrite);
             XmlString = StrWrite.ToString();
           }
         }

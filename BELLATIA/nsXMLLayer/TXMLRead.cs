@@ -93,12 +93,12 @@ namespace nsXMLLayer
             
             while (xlnCompositeNode != null)
             {
-              string sHaveFoundNode = ExtractSubPath(ref sPath);
+              string sNodeName = ExtractSubPath(ref sPath);
 
               bool bFound = false;
               foreach (XmlLinkedNode xmlNode in xlnCompositeNode.ChildNodes)
               {
-                if (xmlNode.Name.Equals(sHaveFoundNode))
+                if (xmlNode.Name.Equals(sNodeName))
                 {
                   xlnCompositeNode = xmlNode;
                   bFound = true;
@@ -116,7 +116,7 @@ namespace nsXMLLayer
               else
               {
                 if (bLogFailure)
-                  _LogCall.AddLog(new TLogEntry_Internal("Node-Pfad [{0}] konnte an der Stelle [{1}] nicht mehr aufgelöst werden",TLogTypes.ERROR,ARelativeNodePath,sHaveFoundNode));
+                  _LogCall.AddLog(new TLogEntry_Internal("Node-Pfad [{0}] konnte an der Stelle [{1}] nicht mehr aufgelöst werden",TLogTypes.ERROR,ARelativeNodePath,sNodeName));
                 
                 break;
               }
@@ -447,9 +447,7 @@ namespace nsXMLLayer
             if (nInternalNode.OriginalXmlNode is XmlElement)
             {
               XmlElement xmlElemSearchNode = (XmlElement)nInternalNode.OriginalXmlNode;
-              XmlNodeList xmlNodeList = null;
-
-              xmlNodeList = xmlElemSearchNode.SelectNodes(".//" + ANodeName, _xnmNamespaceManager);
+              XmlNodeList xmlNodeList = xmlElemSearchNode.SelectNodes(".//" + ANodeName, _xnmNamespaceManager);
 
               if (xmlNodeList != null)
                 return new TXMLNodeList(xmlNodeList, _LogCall);

@@ -8,7 +8,7 @@ using nsXMLLogServer.nsLogEntrys;
 
 namespace nsXMLLayer
 {
-	//===========================  Schnittstelle fuer XMLReader-Implementation ===========================
+	//===========================  Schnittstelle fuer XMLWriter-Implementation ===========================
 
 	internal class TXMLWrite : IXMLDocWrite
 	{
@@ -490,8 +490,7 @@ namespace nsXMLLayer
 			if(ANode != null)
 			{
 				IXMLNodeInternal xNode = (IXMLNodeInternal)ANode;
-				int i = 0;
-				while(i < xNode.OriginalXmlNode.ChildNodes.Count)
+				while(xNode.OriginalXmlNode.ChildNodes.Count > 0)
 				{
 					xNode.OriginalXmlNode.RemoveChild(xNode.OriginalXmlNode.ChildNodes.Item(0));
 				}
