@@ -69,13 +69,13 @@ namespace nsBELLATIA.nsFramework.ns35.nsModelFramework.nsMetaDescription
         {
             List<TAssociation> lInvalidAssociations = new List<TAssociation>();
 
-            foreach (TAssociationCollection ICollection in _lAssociationCollections)
+            foreach (TAssociationCollection lCollection in _lAssociationCollections)
             {
-                foreach (TAssociation IAssociation in ICollection.GetAssociations())
+                foreach (TAssociation lAssociation in lCollection.GetAssociations())
                 {
-                    if (IAssociation.IsValid() == false)
+                    if (lAssociation.IsValid() == false)
                     {
-                        lInvalidAssociations.Add(IAssociation);
+                        lInvalidAssociations.Add(lAssociation);
                     }
                 }
             }
