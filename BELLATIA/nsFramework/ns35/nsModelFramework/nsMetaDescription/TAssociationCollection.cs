@@ -73,11 +73,11 @@ namespace nsBELLATIA.nsFramework.ns35.nsModelFramework.nsMetaDescription
 			return _dAssociations[AISourceName].Contains(AITarget);
 		}
 
-		private void RemoveReferencesTo(IAssociationExtender _aeOwner)
+		private void RemoveReferencesTo(IAssociationExtender AIReference)
 		{
 			foreach (var asso in _dAssociations.Values)
 			{
-				asso.RemoveReference(_aeOwner);
+				asso.RemoveReference(AIReference);
 			}
 		}
 
