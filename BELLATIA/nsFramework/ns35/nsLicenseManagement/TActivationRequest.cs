@@ -18,7 +18,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
 
 		XmlDocument CreateRequestDocument()
 		{
-			//Grundger√ºst der XmlRequest-Datei zusammenbauen
+			//Grundgerüst der XmlRequest-Datei zusammenbauen
 			XmlDocument docRequest = new XmlDocument();
 
 			docRequest.InsertBefore(
@@ -26,7 +26,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsLicenseManagement
 				docRequest.DocumentElement);
 
 			XmlElement nodeActivationRequest = docRequest.CreateElement(cELEMENT_ACTIVATIONREQUEST);
-			// !!! Beide Namespaces M√úSSEN den glechen Wert haben sonst kommt keine Antwort !!!
+			// !!! Beide Namespaces MÜSSEN den glechen Wert haben sonst kommt keine Antwort !!!
 			nodeActivationRequest.SetAttribute("xmlns", _rsSettings.Namespace);
 			if (_rsSettings.SchemaLocation.Length > 0)
 			{

@@ -49,7 +49,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die Exception_PolicyName hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die Exception_PolicyName heißt.
         /// </summary>
         internal static string Exception_PolicyName {
             get {
@@ -58,7 +58,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-BeginDeliver hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-BeginDeliver heißt.
         /// </summary>
         internal static string Value_BeginDeliverLine {
             get {
@@ -67,7 +67,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die DispatcherShutdownRequested hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die DispatcherShutdownRequested heißt.
         /// </summary>
         internal static string Value_DispatcherDisableField {
             get {
@@ -76,7 +76,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die Dispatcher has been disabled. Send/Post are now disabled, too. hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die Dispatcher has been disabled. Send/Post are now disabled, too. heißt.
         /// </summary>
         internal static string Value_DispatcherIsDisabled {
             get {
@@ -85,7 +85,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-EndDeliver hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-EndDeliver heißt.
         /// </summary>
         internal static string Value_EndDeliverLine {
             get {
@@ -94,7 +94,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-NewSendAsyncMessageEntry hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-NewSendAsyncMessageEntry heißt.
         /// </summary>
         internal static string Value_NewSendAsyncMessageLine {
             get {
@@ -103,7 +103,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-NewSendSyncMessageEntry hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die TAG-NewSendSyncMessageEntry heißt.
         /// </summary>
         internal static string Value_NewSendSyncMessageLine {
             get {
@@ -112,7 +112,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die ; hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die ; heißt.
         /// </summary>
         internal static string Value_Separator {
             get {
@@ -121,7 +121,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die yyyy-MM-dd;HH:mm:ss:fffffff hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die yyyy-MM-dd;HH:mm:ss:fffffff heißt.
         /// </summary>
         internal static string Value_TimestampFormat {
             get {
@@ -130,7 +130,7 @@ namespace nsBELLATIA.nsFramework.ns35.nsWindowManagement.nsBase {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die .\WindowContentMessageTrace hei√üt.
+        ///   Sucht eine lokalisierte Zeichenfolge, die .\WindowContentMessageTrace heißt.
         /// </summary>
         internal static string Value_TraceFile {
             get {
