@@ -1,7 +1,5 @@
-using nsBELLATIA.nsFramework.ns20.nsParameter;
 using System;
 using nsBELLATIA.nsFramework.ns20.nsSecurity;
-using nsBELLATIA.nsFramework.ns20.nsSecureString;
 using nsBELLATIA.nsFramework.ns20.nsString;
 
 namespace nsBELLATIA.nsFramework.ns20.nsHardware

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
-using nsBELLATIA.nsFramework.ns20.nsTimeSpan;
 
 namespace nsBELLATIA.nsFramework.ns20.nsProcessControl
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using nsBELLATIA.nsFramework.ns20.nsExceptionHandling;
 using nsBELLATIA.nsFramework.ns20.nsLogging;
 using nsBELLATIA.nsFramework.ns20.nsPooling;
 using nsBELLATIA.nsFramework.ns35.nsThreading;

@@ -1,5 +1,4 @@
 using System;
-using nsBELLATIA.nsFramework.ns20.nsModel;
 
 namespace nsBELLATIA.nsFramework.ns20.nsModelFramework.nsPersistence
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using nsBELLATIA.nsFramework.ns20.nsModelFramework.nsMetaDescription;
 using nsBELLATIA.nsFramework.ns20.nsModelFramework;
-using nsBELLATIA.nsFramework.ns20.nsModelFramework.nsServices;
 using nsBELLATIA.nsFramework.ns20.nsModelFramework.nsModel;
 
 namespace nsBELLATIA.nsFramework.ns35.nsModelFramework.nsMetaDescription
